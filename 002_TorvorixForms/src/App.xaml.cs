@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace Torvorix.Forms
+{
+    public partial class App : Application
+    {
+        public App()
+        {
+        }
+    }
+}
