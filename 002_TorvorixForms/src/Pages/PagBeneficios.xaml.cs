@@ -1,6 +1,4 @@
-using S4EMobile.Associado.ViewModels;
 using Torvorix.Forms.ViewModels;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

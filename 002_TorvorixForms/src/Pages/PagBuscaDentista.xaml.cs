@@ -10,7 +10,6 @@ using S4EMobile.Planos.Associado;
 using Torvorix.Forms.Model;
 using S4EMobile.Core;
 using Torvorix.Forms.ViewModels;
-using S4EMobile.Associado.ViewModels;
 
 namespace Torvorix.Forms.Pages
 {
@@ -131,7 +130,7 @@ namespace Torvorix.Forms.Pages
         }
 
 
-        async void Pin_MarkerClicked(object sender, Helpers.PinClickedEventArgs e)
+        async void Pin_MarkerClicked(object sender, Xamarin.Forms.Maps.PinClickedEventArgs e)
         {
 
             try

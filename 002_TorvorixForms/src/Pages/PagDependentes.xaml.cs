@@ -70,7 +70,7 @@ namespace Torvorix.Forms.Pages
                             await Navigation.PushAsync(pagTokenAtendimento);
                             break;
                         case AcoesDependente.COBERTURA:
-                            PagCobertura pagCobertura = new PagCobertura(item);
+                            PagCobertura pagCobertura = new PagCobertura(item.id);
                             await Navigation.PushAsync(pagCobertura);
                             break;
                         case AcoesDependente.FICHA_CLINICA:

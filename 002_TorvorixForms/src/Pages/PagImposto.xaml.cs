@@ -3,7 +3,6 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using S4EMobile.Associado.Models;
 using S4EMobile.Associado.ViewModels;
 
 namespace Torvorix.Forms.Pages {

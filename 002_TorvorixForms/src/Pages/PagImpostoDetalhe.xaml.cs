@@ -1,13 +1,8 @@
-using Torvorix.Forms.Data;
 using Torvorix.Forms.ViewModels;
-using Torvorix.Forms.Views;
-using S4EMobile.Core.Local;
-using S4EMobile.Core.WspResponse;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Shapes;
 using S4EMobile.Associado.ViewModels;
-using static S4EMobile.Associado.CustomViews.SecretariaTelefonica;
 
 namespace Torvorix.Forms.Pages
 {

@@ -1,9 +1,8 @@
-using OBROVANMobile.Associado.Pages;
-using OBROVANMobile.Associado.ViewModels;
-using OBROVANMobile.Core.Models;
+using S4EMobile.Associado.Pages;
+using S4EMobile.Associado.ViewModels;
+using S4EMobile.Core.Models;
 using System;
 using Xamarin.Forms;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 
 namespace Torvorix.Forms.Pages

@@ -1,5 +1,3 @@
-using S4EMobile.Core.Pages;
-using S4EMobile.Core.ViewModels;
 using Torvorix.Forms.ViewModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -7,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Torvorix.Forms.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PagMenuPrincipal : TabbedPage {
 
         /// <summary>

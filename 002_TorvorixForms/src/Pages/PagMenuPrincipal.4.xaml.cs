@@ -1,21 +1,12 @@
 using Torvorix.Forms.ViewModels;
-using S4EMobile.Planos.Associado.Messages;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Torvorix.Forms.Pages
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class PagMenuPrincipal : TabbedPage
 	{
-		public PagMenuPrincipal()
-		{
-			InitializeComponent();
-			// Each page instance creates its own view model.
-			BindingContext = new MenuPrincipalViewModel();
-		}
-
 		public void OnVoltarClicked(object sender, EventArgs e)
 		{
 			App.NavigationFinish();

@@ -56,6 +56,8 @@ namespace Torvorix.Forms.Pages
             // Menu edits are done before InitializeComponent and before the list is bound, so the
             // side menu is built from the already adjusted items.
             InitializeComponent();
+            ltvItens.ItemTemplate = CriarTemplateItemMenu();
+            crvBanners.ItemTemplate = CriarTemplateBanner();
             ltvItens.ItemsSource = BaseApp.configuracoes.aplicacao.menu.itens;
 
             ltvMensagem.ItemsSource = CarregaMenuMensagens();
@@ -118,7 +120,7 @@ namespace Torvorix.Forms.Pages
                 }
                 else
                 {
-                    iconMenu.Aspect = Aspect.Center;
+                    iconMenu.Aspect = Aspect.AspectFit;
                 }
 
                 var TxtMenu = new Label()
@@ -131,42 +133,12 @@ namespace Torvorix.Forms.Pages
                 };
 
                 iconMenu.BackgroundColor = Color.Transparent;
-                iconMenu.Clicked += (sender, e) =>
-                {
-                    try
-                    {
-                        // Reads the constructor before the null checks, so an item with a null
-                        // Tipo throws here and ends in the error alert.
-                        var constructor = item.Tipo.GetConstructors().FirstOrDefault();
-                        if (item.Parametros == null)
-                        {
-                            if (item.Tipo != null)
-                                Navigation.PushAsync((Page)Activator.CreateInstance(item.Tipo));
-                        }
-                        else
-                        {
-                            // Picks the first public constructor whose parameter count equals the
-                            // length of Parametros; if none matches, constructorCorreto is null
-                            // and the exception is shown by the alert below.
-                            var constructorCorreto = item.Tipo.GetConstructors().FirstOrDefault(obj => obj.GetParameters().Length == ((object[])item.Parametros).Length);
-                            var valoresParameters = new object[((object[])item.Parametros).Length];
-                            for (int i = 0; i < constructorCorreto.GetParameters().Length; i++)
-                            {
-                                // Each configured value is converted to the declared parameter
-                                // type by position, so Parametros must be ordered like the
-                                // constructor's parameters and each value must be convertible.
-                                valoresParameters[i] = Convert.ChangeType(((object[])item.Parametros)[i], constructorCorreto.GetParameters()[i].ParameterType);
-                            }
-
-                            var page = (Page)constructorCorreto.Invoke(valoresParameters);
-                            Navigation.PushAsync(page);
-                        }
-                    }
-                    catch (Exception ex)
-                    {
-                        DisplayAlert("Erro", ex.Message, "OK");
-                    }
-                };
+                // The tile runs the side menu's action for its command (GerarClickMenu); the icon lets
+                // touches through to the tile.
+                iconMenu.InputTransparent = true;
+                var toque = new TapGestureRecognizer();
+                GerarClickMenu(toque, item);
+                smMenu.GestureRecognizers.Add(toque);
 
                 smMenu.Children.Add(iconMenu);
                 smMenu.Children.Add(TxtMenu);
@@ -389,7 +361,7 @@ namespace Torvorix.Forms.Pages
                         // pick a dependent first; others go straight to their own card.
                         if (BaseApp.usuarioLogado.codigoGrauParentesco.Value == 1 | ehresponsavel)
                         {
-                            await Navigation.PushAsync(new PagDependentes(AcoesDependente.CarteiraDigital));
+                            await Navigation.PushAsync(new PagDependentes(AcoesDependente.CARTEIRA_DIGITAL));
                         }
                         else
                         {
@@ -408,7 +380,7 @@ namespace Torvorix.Forms.Pages
                     {
                         // A configured paginaDependentes type replaces the default dependents page
                         // and must expose a constructor taking an AcoesDependente.
-                        await Navigation.PushAsync(BaseApp.configuracoes.paginaDependentes != null ? (Page)Activator.CreateInstance(BaseApp.configuracoes.paginaDependentes, AcoesDependente.Cobertura) : new PagDependentes(AcoesDependente.Cobertura));
+                        await Navigation.PushAsync(BaseApp.configuracoes.paginaDependentes != null ? (Page)Activator.CreateInstance(BaseApp.configuracoes.paginaDependentes, AcoesDependente.COBERTURA) : new PagDependentes(AcoesDependente.COBERTURA));
                         return;
                     }
                     else if (item.Parametros == null)

@@ -1,4 +1,3 @@
-using Torvorix.Forms.Helper;
 using Torvorix.Forms.ViewModels;
 using S4EMobile.Associado.ViewModels;
 using S4EMobile.Core.Models;

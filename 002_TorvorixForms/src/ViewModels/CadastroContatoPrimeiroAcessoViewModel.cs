@@ -1,4 +1,3 @@
-using Acr.UserDialogs;
 using S4EMobile.Associado.Apis;
 using S4EMobile.Associado.ViewModels;
 using S4EMobile.Core.Models;

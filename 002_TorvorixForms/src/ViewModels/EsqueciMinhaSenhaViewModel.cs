@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using OBROVANMobile.Associado.Apis;
-using OBROVANMobile.Core.Models;
-using OBROVANMobile.Planos.Associado;
-using OBROVANMobile.Planos.Associado.ViewModels;
+using S4EMobile.Associado.Apis;
+using S4EMobile.Core.Models;
+using S4EMobile.Planos.Associado;
+using S4EMobile.Planos.Associado.ViewModels;
 using Torvorix.Forms.Pages;
-using OBROVANMobile.Core;
+using S4EMobile.Core;
 using Xamarin.Forms;
 
 namespace Torvorix.Forms.ViewModels
@@ -163,7 +163,7 @@ namespace Torvorix.Forms.ViewModels
                 if (result != null && result.id > 0)
                 {
                     result.cpf = Cpf;
-                    result.Nome = NomeCompleto.TrimStart();
+                    result.nome = NomeCompleto.TrimStart();
                     // Not awaited; this method's finally may hide the overlay while the contact
                     // loading shows its own.
                     CarregaContatoDependente(result);

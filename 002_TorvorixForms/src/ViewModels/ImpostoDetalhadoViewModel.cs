@@ -1,6 +1,6 @@
-using OBROVANMobile.Associado.ViewModels;
-using OBROVANMobile.Core;
-using OBROVANMobile.Core.Controls;
+using S4EMobile.Associado.ViewModels;
+using S4EMobile.Core;
+using S4EMobile.Core.Controls;
 using Xamarin.Forms;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;

@@ -1,9 +1,9 @@
 using System;
 
-using OBROVANMobile.Associado.ViewModels;
-using OBROVANMobile.Planos.Associado;
-using OBROVANMobile.Associado.Pages;
-using OBROVANMobile.Associado.Apis;
+using S4EMobile.Associado.ViewModels;
+using S4EMobile.Planos.Associado;
+using S4EMobile.Associado.Pages;
+using S4EMobile.Associado.Apis;
 
 using Xamarin.Forms;
 
@@ -19,7 +19,7 @@ namespace Torvorix.Forms.ViewModels
     /// </summary>
     public class LoginViewModelTorvoRix : LoginViewModel
     {
-        public override async void liberarUsuario(OBROVANMobile.Core.Models.Usuario usuario)
+        public override async void liberarUsuario(S4EMobile.Core.Models.Usuario usuario)
         {
             try
             {

@@ -5,7 +5,6 @@ using S4EMobile.Core.Models;
 using S4EMobile.Planos.Associado.Apis;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using S4EMobile.Associado.Utils;
 using System.IO;
 using System.Threading.Tasks;
 using System.Collections.ObjectModel;

@@ -1,4 +1,3 @@
-using Torvorix.Forms.Interfaces;
 using Torvorix.Forms.Pages;
 using System;
 using System.Linq;

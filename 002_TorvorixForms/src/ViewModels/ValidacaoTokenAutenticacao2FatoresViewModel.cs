@@ -302,9 +302,9 @@ namespace Torvorix.Forms.ViewModels
 
                 if (await apiTokenAutenticacao2Fatores.validarTokenAutenticacao2Fatores(Dependente.id, token.idToken, Dependente.cpf))
                 {
-                    await new APIAutenticacao().autenticarUsuario(Dependente.cpf, Criptografia.EncriptarInterno(Dependente.Nome.Substring(0, 1) + Regex.Replace(Dependente.cpf, "[^0-9,]", "").Substring(0, 3)).Replace("+", "%2B"), "", 0);
+                    await new APIAutenticacao().autenticarUsuario(Dependente.cpf, Criptografia.EncriptarInterno(Dependente.nome.Substring(0, 1) + Regex.Replace(Dependente.cpf, "[^0-9,]", "").Substring(0, 3)).Replace("+", "%2B"), "", 0);
 
-                    Application.Current.MainPage = new NavigationPage(new PagTrocarSenha(Dependente.cpf, Dependente.Nome.Substring(0, 1) + Regex.Replace(Dependente.cpf, "[^0-9,]", "").Substring(0, 3), true, true));
+                    Application.Current.MainPage = new NavigationPage(new PagTrocarSenha(Dependente.cpf, Dependente.nome.Substring(0, 1) + Regex.Replace(Dependente.cpf, "[^0-9,]", "").Substring(0, 3), true, true));
                 }
             }
             catch (Exception ex)
