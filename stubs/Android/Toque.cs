@@ -1,5 +1,5 @@
 // The stand-in device's touch screen: finds what a person sees on the current page (by x:Name,
-// AutomationId, text or placeholder) and raises the events a renderer raises when it is touched.
+// AutomationId, text, placeholder or icon) and raises the events a renderer raises when it is touched.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,7 +11,7 @@ namespace Android.StandIn
 {
     public static partial class Aparelho
     {
-        /// <summary>The elements on screen that answer to the name, AutomationId, text or placeholder.</summary>
+        /// <summary>The elements on screen that answer to the name, AutomationId, text, placeholder or icon.</summary>
         public static List<object> Encontrar(string alvo)
         {
             return Executar(() =>
@@ -31,7 +31,7 @@ namespace Android.StandIn
                 {
                     if (achados.Contains(elemento) || (elemento is VisualElement v && !Visivel(v)))
                         continue;
-                    if ((elemento as VisualElement)?.AutomationId == alvo || Texto(elemento) == alvo)
+                    if ((elemento as VisualElement)?.AutomationId == alvo || Texto(elemento) == alvo || ((elemento as Image)?.Source as FileImageSource)?.File == alvo)
                         achados.Add(elemento);
                 }
                 return achados;
@@ -81,7 +81,7 @@ namespace Android.StandIn
             });
         }
 
-        /// <summary>Touches a button, toolbar item, switch, or anything with a tap gesture (on it or around it).</summary>
+        /// <summary>Touches a button, toolbar item, switch, a carousel's shown item, or anything with a tap gesture (on it or around it).</summary>
         public static void Tocar(string alvo, int indice = 0)
         {
             var elemento = Um(alvo, indice);
@@ -93,6 +93,12 @@ namespace Android.StandIn
                     case Button botao: ((IButtonController)botao).SendClicked(); return;
                     case ImageButton imagem when imagem.IsEnabled && !imagem.InputTransparent: ((IButtonController)imagem).SendClicked(); return;
                     case Switch chave: chave.IsToggled = !chave.IsToggled; return;
+                    case CarouselView carrossel when carrossel.CurrentItem != null && carrossel.ItemTemplate != null:
+                        // The shown item's view, as the renderer draws it from the template.
+                        var vista = (View)carrossel.ItemTemplate.CreateContent();
+                        vista.BindingContext = carrossel.CurrentItem;
+                        vista.GestureRecognizers.OfType<TapGestureRecognizer>().ToList().ForEach(toque => toque.SendTapped(vista));
+                        return;
                 }
                 for (var e = elemento as Element; e != null; e = e.Parent)
                 {
