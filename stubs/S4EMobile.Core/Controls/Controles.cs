@@ -2,6 +2,8 @@
 // The look (borders, corners, side images) belongs to platform renderers, which this stand-in has not,
 // so these controls only carry the properties the pages set.
 using System;
+using System.Globalization;
+using System.IO;
 using Xamarin.Forms;
 
 namespace S4EMobile.Core.Controls
@@ -75,5 +77,22 @@ namespace S4EMobile.Core.Controls
         public static readonly BindableProperty UriProperty = BindableProperty.Create(nameof(Uri), typeof(string), typeof(PdfWebView));
 
         public string Uri { get => (string)GetValue(UriProperty); set => SetValue(UriProperty, value); }
+    }
+
+    /// <summary>Shows a base64 image sent by the server (the operator's banners) as an image source.</summary>
+    public class ImageConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            if (!(value is string base64) || base64.Length == 0)
+                return null;
+            byte[] bytes = System.Convert.FromBase64String(base64);
+            return ImageSource.FromStream(() => new MemoryStream(bytes));
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
     }
 }
