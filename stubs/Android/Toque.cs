@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
+using Xamarin.Forms.Maps;
 
 namespace Android.StandIn
 {
@@ -29,13 +30,31 @@ namespace Android.StandIn
                 }
                 foreach (var elemento in new Element[] { pagina }.Concat(pagina.Descendants()))
                 {
+                    if (elemento is Map mapa && Visivel(mapa))
+                        achados.AddRange(mapa.Pins.Where(p => p.Label == alvo));
                     if (achados.Contains(elemento) || (elemento is VisualElement v && !Visivel(v)))
                         continue;
                     if ((elemento as VisualElement)?.AutomationId == alvo || Texto(elemento) == alvo)
                         achados.Add(elemento);
                 }
+                achados.AddRange(ItensDesenhados(pagina).Where(e => (e as VisualElement)?.AutomationId == alvo || Texto(e) == alvo));
                 return achados;
             });
+        }
+
+        /// <summary>The items of the page's collections (not carousels), each drawn from the template as the renderer draws it.</summary>
+        private static IEnumerable<Element> ItensDesenhados(Page pagina)
+        {
+            foreach (var colecao in pagina.Descendants().OfType<ItemsView>().Where(c => !(c is CarouselView) && c.ItemTemplate != null && c.ItemsSource != null && Visivel(c)).ToList())
+                foreach (var item in colecao.ItemsSource.Cast<object>().ToList())
+                {
+                    var modelo = colecao.ItemTemplate is DataTemplateSelector seletor ? seletor.SelectTemplate(item, colecao) : colecao.ItemTemplate;
+                    var vista = (View)modelo.CreateContent();
+                    vista.BindingContext = item;
+                    vista.Parent = colecao;
+                    foreach (var elemento in new Element[] { vista }.Concat(vista.Descendants()).Where(e => !(e is VisualElement v) || Visivel(v)))
+                        yield return elemento;
+                }
         }
 
         private static bool Visivel(VisualElement elemento)
@@ -90,6 +109,7 @@ namespace Android.StandIn
                 switch (elemento)
                 {
                     case ToolbarItem item: ((IMenuItemController)item).Activate(); return;
+                    case Pin pino: pino.SendInfoWindowClick(); return;
                     case Button botao: ((IButtonController)botao).SendClicked(); return;
                     case ImageButton imagem when imagem.IsEnabled && !imagem.InputTransparent: ((IButtonController)imagem).SendClicked(); return;
                     case Switch chave: chave.IsToggled = !chave.IsToggled; return;
@@ -162,7 +182,7 @@ namespace Android.StandIn
         public static string TextosNaTela()
         {
             var pagina = PaginaAtual();
-            return pagina == null ? "" : string.Join(" | ", pagina.Descendants().OfType<VisualElement>().Where(Visivel).Select(e => e is InputView i && !string.IsNullOrEmpty(i.Text) ? i.Text : Texto(e)).Where(t => !string.IsNullOrEmpty(t)));
+            return pagina == null ? "" : string.Join(" | ", pagina.Descendants().Concat(ItensDesenhados(pagina)).OfType<VisualElement>().Where(Visivel).Select(e => e is InputView i && !string.IsNullOrEmpty(i.Text) ? i.Text : e is Map m ? string.Join(" | ", m.Pins.Select(p => p.Label)) : Texto(e)).Where(t => !string.IsNullOrEmpty(t)));
         }
 
         /// <summary>Shows the tab with this title.</summary>
