@@ -16,9 +16,10 @@ namespace Torvorix.Droid
             global::Xamarin.Forms.Forms.Init(this, savedInstanceState);
             LoadApplication(new App());
 
-            // Routes from the care network arrive as addresses for the phone's maps app.
-            MessagingCenter.Unsubscribe<object, string>(this, "mapas");
-            MessagingCenter.Subscribe<object, string>(this, "mapas", async (sender, endereco) => await Launcher.OpenAsync(endereco));
+            // Routes from the care network arrive as addresses for the phone's maps app (one subscription, however
+            // often the activity is created again).
+            MessagingCenter.Unsubscribe<object, string>(typeof(MainActivity), "mapas");
+            MessagingCenter.Subscribe<object, string>(typeof(MainActivity), "mapas", async (sender, endereco) => await Launcher.OpenAsync(endereco));
         }
     }
 }
