@@ -430,12 +430,19 @@ namespace AssociadoServer
             {
                 throw new ErroHttp(404, "Beneficiário não encontrado.");
             }
+            // Kind 1 asks for the contract's own contacts: this data keeps contacts only on the
+            // beneficiaries (the holder's come as kind 5), so a contract has none apart from them.
+            if (p.Int("tipo") == 1)
+            {
+                return new List<object>();
+            }
+            // Phones go out as the portal keeps them, "(11)98765-4321", with no spaces.
             return b.contatos.Select((c, i) => new
             {
                 tusDtAtualizacao = Datas.Ler(c.dtAtualizacao) is DateTime d ? Datas.Iso(d) : null,
                 tteSequencial = (int?)c.tteSequencial,
                 NmContato = c.tteSequencial == 50 ? "E-mail" : "Celular",
-                Telefone = c.valor,
+                Telefone = c.tteSequencial == 50 ? c.valor : c.valor.Replace(" ", ""),
                 Ativo = true,
                 Codigo = b.id,
                 CodigoSequencial = i + 1,
