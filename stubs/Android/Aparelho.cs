@@ -226,11 +226,15 @@ namespace Android.StandIn
         /// <summary>Connects an element and its descendants to the platform, as renderers do when they draw them.</summary>
         private static void Habilitar(Element raiz)
         {
-            foreach (var elemento in new[] { raiz }.Concat(raiz.Descendants()))
+            foreach (var elemento in new[] { raiz }.Concat(raiz.Descendants()).ToList())
             {
                 if (!(elemento is VisualElement visual) || visual.IsPlatformEnabledValue())
                     continue;
                 plataformaHabilitada.SetValue(visual, true);
+                // A collection's header and footer views join it when drawn, taking its binding context.
+                if (visual is StructuredItemsView colecao)
+                    foreach (var vista in new[] { colecao.Header, colecao.Footer }.OfType<View>().Where(v => v.Parent == null))
+                        colecao.AddLogicalChild(vista);
                 visual.FocusChangeRequested += MudarFoco;
                 if (visual is S4EStackLayout desenhavel)
                     desenhavel.OnDrawing = aoDesenhar => aoDesenhar(Imagem.EmBranco((int)Math.Max(desenhavel.Width, 1), (int)Math.Max(desenhavel.Height, 1)));
