@@ -409,7 +409,7 @@ namespace Torvorix.Forms.Pages
             }
             finally
             {
-                ltvItens.SelectedItem = null;
+                ((ListView)sender).SelectedItem = null; // the messages tab shares this handler
             }
         }
         private async Task TrocaPlano()

@@ -1,0 +1,71 @@
+using System;
+using System.Linq;
+using Android.StandIn;
+using S4EMobile.Associado.Pages;
+using S4EMobile.Planos.Associado;
+using S4EMobile.Planos.Associado.Pages;
+using Torvorix.Forms.Pages;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xunit;
+using ItemMenu = S4EMobile.Core.Configuracao.MenuItem;
+
+namespace Torvorix.Tests
+{
+    public class MenuPrincipalTests : TesteApp
+    {
+        [Fact]
+        public void CadaItemDoMenuDasPecasEDasMensagensAbreSuaPagina()
+        {
+            Entrar();
+            Assert.Equal("Início", Na(() => Tela<PagMenuPrincipal>().CurrentPage.Title));
+            Assert.Equal(new[] { "Maria da Silva Santos", "1" }, new[] { Texto("lbl_nome"), Texto("lbl_codigo") });
+
+            var menu = new (string, Type)[]
+            {
+                ("Carteirinha Digital", typeof(PagDependentes)), ("Encontrar Dentista", typeof(PagBuscaDentista)),
+                ("Pagamentos", typeof(PagPagamento)), ("Procedimentos", typeof(PagProcedimentos)),
+                ("Imposto de Renda", typeof(PagImposto)), ("Rede de descontos", typeof(PagBeneficios)),
+                ("Fale conosco (CRM)", typeof(PagFaleConosco)), ("Fale conosco", typeof(PagContato)),
+                ("Troca Senha", typeof(PagTrocarSenha)), ("Cobertura", typeof(PagDependentes)),
+                ("Utilitários", typeof(PagUtilitarios)), ("Configurações", typeof(PagConfiguracoes)),
+            };
+            Assert.Equal(new[] { "Planos Contratados" }.Concat(menu.Select(m => m.Item1)).Append("Sair"), Na(() => Itens("ltvItens").Select(i => i.Titulo)));
+            foreach (var (titulo, pagina) in menu)
+                Abrir(() => { Aparelho.Aba("Menu"); Escolher("ltvItens", titulo); }, pagina);
+
+            var blocos = new (string, Type)[]
+            {
+                ("Carteirinha", typeof(PagDependentes)), ("Rede de Atendimento", typeof(PagBuscaDentista)),
+                ("Pagamento", typeof(PagPagamento)), ("Procedimentos", typeof(PagProcedimentos)),
+                ("Rede de Descontos", typeof(PagBeneficios)), ("Fale Conosco (CRM)", typeof(PagFaleConosco)),
+                ("Cobertura", typeof(PagDependentes)), ("Utilitários", typeof(PagUtilitarios)),
+            };
+            foreach (var (titulo, pagina) in blocos)
+                Abrir(() => { Aparelho.Aba("Início"); Aparelho.Tocar(titulo); }, pagina);
+
+            foreach (var (titulo, pagina) in new[] { ("Abrir CRM", typeof(PagNovoChamado)), ("CRM Abertos", typeof(PagFaleConosco)), ("Avisos", typeof(PagNotificacao)), ("Avisos", typeof(PagNotificacao)) })
+                Abrir(() => { Aparelho.Aba("Mensagens"); Escolher("ltvMensagem", titulo); }, pagina);
+            Assert.DoesNotContain(Aparelho.Alertas, a => a.StartsWith("Erro"));
+        }
+
+        /// <summary>Does what opens a page from the main menu, checks the page that came, and goes back.</summary>
+        void Abrir(Action toque, Type pagina)
+        {
+            toque();
+            Aparelho.Esperar(() => Aparelho.PaginaAtual()?.GetType() == pagina, oQue: pagina.Name);
+            FecharPopups();
+            Aparelho.Voltar();
+            Aparelho.Esperar(() => Aparelho.PaginaAtual()?.Parent is PagMenuPrincipal, oQue: "o menu principal");
+            Aguardar();
+        }
+
+        ItemMenu[] Itens(string lista) => ((ListView)Aparelho.Encontrar(lista)[0]).ItemsSource.Cast<ItemMenu>().ToArray();
+
+        /// <summary>Taps the item with exactly this title ("Fale conosco" is also part of "Fale conosco (CRM)").</summary>
+        void Escolher(string lista, string titulo) => Aparelho.Executar(() =>
+            ((ListView)Aparelho.Encontrar(lista)[0]).SelectedItem = Itens(lista).First(i => i.Titulo == titulo));
+
+        string Texto(string nome) => Na(() => ((Label)Aparelho.Encontrar(nome)[0]).Text);
+    }
+}
