@@ -49,6 +49,66 @@ namespace Torvorix.Tests
             Assert.DoesNotContain(Aparelho.Alertas, a => a.StartsWith("Erro"));
         }
 
+        [Fact]
+        public void TrocaDePlanoMudaOPlanoMostrado()
+        {
+            Entrar();
+            Aparelho.Aba("Menu");
+            Escolher("ltvItens", "Planos Contratados");
+            EsperarAlerta("Selecione o plano:: [101] Torvorix Essencial, [102] Torvorix Orto Plus");
+            Aparelho.RespostasMenu.Enqueue("[101] Torvorix Essencial");
+            Escolher("ltvItens", "Planos Contratados");
+            Aguardar();
+            Assert.DoesNotContain(Aparelho.Alertas, a => a.Contains("Plano alterado"));
+
+            Aparelho.RespostasMenu.Enqueue("[102] Torvorix Orto Plus");
+            Escolher("ltvItens", "Planos Contratados");
+            EsperarAlerta("Troca de Plano: Plano alterado com sucesso!");
+            Assert.Equal((102, 2), (BaseApp.usuarioLogado.codigoUsuario, BaseApp.usuarioLogado.idPlano));
+            Assert.Equal(2, Servidor.Memoria.beneficiarios.Single(b => b.id == 1).idPlano);
+            Aparelho.Aba("Perfil");
+            Assert.Contains("Plano: Torvorix Orto Plus", Aparelho.TextosNaTela());
+        }
+
+        [Fact]
+        public void SairVoltaAoLoginTambemAoReabrir()
+        {
+            Entrar();
+            Aparelho.Aba("Menu");
+            Escolher("ltvItens", "Sair");
+            Tela<PagLogin>();
+            AbrirApp();
+            Tela<PagLogin>();
+            Assert.Null(BaseApp.usuarioLogado);
+        }
+
+        [Fact]
+        public void RedeSoComGpsEPosicaoECarteirinhaConformeOVinculo()
+        {
+            Entrar("529.982.247-25", "2468");
+            Assert.DoesNotContain(Na(() => Itens("ltvItens")), i => i.Comando == "troca_plano");
+            DeviceState.GpsOn = false;
+            Aparelho.Aba("Menu");
+            Escolher("ltvItens", "Encontrar Dentista");
+            EsperarAlerta("Atenção: Ative a localização para utilizar a Rede de Atendimento.");
+            Assert.Contains("android.settings.LOCATION_SOURCE_SETTINGS", DeviceState.OpenedUris.Select(u => u.ToString()));
+            DeviceState.GpsOn = true;
+            DeviceState.Position = null;
+            Aparelho.Aba("Início");
+            Aparelho.Tocar("Rede de Atendimento");
+            EsperarAlerta("Atenção: O seu dispositivo ainda não definiu sua localização");
+            Assert.IsNotType<PagBuscaDentista>(Aparelho.PaginaAtual());
+
+            // José answers for Ana, so his card starts at the list of dependants; Ana sees her own card.
+            Abrir(() => Aparelho.Tocar("Carteirinha"), typeof(PagDependentes));
+            Aparelho.Aba("Menu");
+            Escolher("ltvItens", "Sair");
+            Entrar("418.371.956-92", "4321");
+            Abrir(() => Aparelho.Tocar("Carteirinha"), typeof(PagCarteiraDigital));
+            Abrir(() => { Aparelho.Aba("Menu"); Escolher("ltvItens", "Carteirinha Digital"); }, typeof(PagCarteiraDigital));
+            Assert.DoesNotContain(Aparelho.Alertas, a => a.StartsWith("Erro"));
+        }
+
         /// <summary>Does what opens a page from the main menu, checks the page that came, and goes back.</summary>
         void Abrir(Action toque, Type pagina)
         {
