@@ -107,7 +107,7 @@ namespace Android.StandIn
             });
         }
 
-        /// <summary>Chooses the item whose shown text contains the given text, in a list, collection or picker on screen.</summary>
+        /// <summary>Chooses the item whose shown text is (else contains) the given text, in a list, collection or picker on screen.</summary>
         public static void Selecionar(string textoDoItem)
         {
             Executar(() =>
@@ -116,7 +116,9 @@ namespace Android.StandIn
                 foreach (var lista in new Element[] { pagina }.Concat(pagina.Descendants()).OfType<VisualElement>().Where(Visivel))
                 {
                     var itens = (lista as ListView)?.ItemsSource ?? (lista as ItemsView)?.ItemsSource ?? (lista as Picker)?.ItemsSource;
-                    var item = itens?.Cast<object>().FirstOrDefault(i => TextoDoItem(lista, i).Contains(textoDoItem));
+                    // A row that reads exactly the text wins over one that only contains it ("Fale conosco" / "Fale conosco (CRM)").
+                    var item = itens?.Cast<object>().FirstOrDefault(i => TextoDoItem(lista, i).Trim() == textoDoItem)
+                        ?? itens?.Cast<object>().FirstOrDefault(i => TextoDoItem(lista, i).Contains(textoDoItem));
                     if (item == null)
                         continue;
                     switch (lista)

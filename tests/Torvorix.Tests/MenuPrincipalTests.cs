@@ -32,7 +32,7 @@ namespace Torvorix.Tests
             };
             Assert.Equal(new[] { "Planos Contratados" }.Concat(menu.Select(m => m.Item1)).Append("Sair"), Na(() => Itens("ltvItens").Select(i => i.Titulo)));
             foreach (var (titulo, pagina) in menu)
-                Abrir(() => { Aparelho.Aba("Menu"); Escolher("ltvItens", titulo); }, pagina);
+                Abrir(() => { Aparelho.Aba("Menu"); Aparelho.Selecionar(titulo); }, pagina);
 
             var blocos = new (string, Type)[]
             {
@@ -45,7 +45,7 @@ namespace Torvorix.Tests
                 Abrir(() => { Aparelho.Aba("Início"); Aparelho.Tocar(titulo); }, pagina);
 
             foreach (var (titulo, pagina) in new[] { ("Abrir CRM", typeof(PagNovoChamado)), ("CRM Abertos", typeof(PagFaleConosco)), ("Avisos", typeof(PagNotificacao)), ("Avisos", typeof(PagNotificacao)) })
-                Abrir(() => { Aparelho.Aba("Mensagens"); Escolher("ltvMensagem", titulo); }, pagina);
+                Abrir(() => { Aparelho.Aba("Mensagens"); Aparelho.Selecionar(titulo); }, pagina);
             Assert.DoesNotContain(Aparelho.Alertas, a => a.StartsWith("Erro"));
         }
 
@@ -54,15 +54,15 @@ namespace Torvorix.Tests
         {
             Entrar();
             Aparelho.Aba("Menu");
-            Escolher("ltvItens", "Planos Contratados");
+            Aparelho.Selecionar("Planos Contratados");
             EsperarAlerta("Selecione o plano:: [101] Torvorix Essencial, [102] Torvorix Orto Plus");
             Aparelho.RespostasMenu.Enqueue("[101] Torvorix Essencial");
-            Escolher("ltvItens", "Planos Contratados");
+            Aparelho.Selecionar("Planos Contratados");
             Aguardar();
             Assert.DoesNotContain(Aparelho.Alertas, a => a.Contains("Plano alterado"));
 
             Aparelho.RespostasMenu.Enqueue("[102] Torvorix Orto Plus");
-            Escolher("ltvItens", "Planos Contratados");
+            Aparelho.Selecionar("Planos Contratados");
             EsperarAlerta("Troca de Plano: Plano alterado com sucesso!");
             Assert.Equal((102, 2), (BaseApp.usuarioLogado.codigoUsuario, BaseApp.usuarioLogado.idPlano));
             Assert.Equal(2, Servidor.Memoria.beneficiarios.Single(b => b.id == 1).idPlano);
@@ -75,7 +75,7 @@ namespace Torvorix.Tests
         {
             Entrar();
             Aparelho.Aba("Menu");
-            Escolher("ltvItens", "Sair");
+            Aparelho.Selecionar("Sair");
             Tela<PagLogin>();
             AbrirApp();
             Tela<PagLogin>();
@@ -89,7 +89,7 @@ namespace Torvorix.Tests
             Assert.DoesNotContain(Na(() => Itens("ltvItens")), i => i.Comando == "troca_plano");
             DeviceState.GpsOn = false;
             Aparelho.Aba("Menu");
-            Escolher("ltvItens", "Encontrar Dentista");
+            Aparelho.Selecionar("Encontrar Dentista");
             EsperarAlerta("Atenção: Ative a localização para utilizar a Rede de Atendimento.");
             Assert.Contains("android.settings.LOCATION_SOURCE_SETTINGS", DeviceState.OpenedUris.Select(u => u.ToString()));
             DeviceState.GpsOn = true;
@@ -102,10 +102,10 @@ namespace Torvorix.Tests
             // José answers for Ana, so his card starts at the list of dependants; Ana sees her own card.
             Abrir(() => Aparelho.Tocar("Carteirinha"), typeof(PagDependentes));
             Aparelho.Aba("Menu");
-            Escolher("ltvItens", "Sair");
+            Aparelho.Selecionar("Sair");
             Entrar("418.371.956-92", "4321");
             Abrir(() => Aparelho.Tocar("Carteirinha"), typeof(PagCarteiraDigital));
-            Abrir(() => { Aparelho.Aba("Menu"); Escolher("ltvItens", "Carteirinha Digital"); }, typeof(PagCarteiraDigital));
+            Abrir(() => { Aparelho.Aba("Menu"); Aparelho.Selecionar("Carteirinha Digital"); }, typeof(PagCarteiraDigital));
             Assert.DoesNotContain(Aparelho.Alertas, a => a.StartsWith("Erro"));
         }
 
@@ -121,10 +121,6 @@ namespace Torvorix.Tests
         }
 
         ItemMenu[] Itens(string lista) => ((ListView)Aparelho.Encontrar(lista)[0]).ItemsSource.Cast<ItemMenu>().ToArray();
-
-        /// <summary>Taps the item with exactly this title ("Fale conosco" is also part of "Fale conosco (CRM)").</summary>
-        void Escolher(string lista, string titulo) => Aparelho.Executar(() =>
-            ((ListView)Aparelho.Encontrar(lista)[0]).SelectedItem = Itens(lista).First(i => i.Titulo == titulo));
 
         string Texto(string nome) => Na(() => ((Label)Aparelho.Encontrar(nome)[0]).Text);
     }
