@@ -11,7 +11,7 @@ namespace Android.StandIn
 {
     public static partial class Aparelho
     {
-        /// <summary>The elements on screen that answer to the name, AutomationId, text or placeholder.</summary>
+        /// <summary>The elements on screen that answer to the name, AutomationId, text, placeholder or kind of view.</summary>
         public static List<object> Encontrar(string alvo)
         {
             return Executar(() =>
@@ -31,7 +31,8 @@ namespace Android.StandIn
                 {
                     if (achados.Contains(elemento) || (elemento is VisualElement v && !Visivel(v)))
                         continue;
-                    if ((elemento as VisualElement)?.AutomationId == alvo || Texto(elemento) == alvo)
+                    // A field with no name, text or placeholder is reached by its kind and place ("S4EEntry", index n).
+                    if ((elemento as VisualElement)?.AutomationId == alvo || Texto(elemento) == alvo || elemento.GetType().Name == alvo)
                         achados.Add(elemento);
                 }
                 return achados;

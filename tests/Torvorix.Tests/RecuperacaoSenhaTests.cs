@@ -60,15 +60,15 @@ namespace Torvorix.Tests
             Tela<PagCadastroContatosPrimeiroAcesso>();
             Aparelho.Tocar("Adicionar");
             EsperarAlerta("Número de celular inválido");
-            Campo(0, "21887651234");
+            Aparelho.Digitar("S4EEntry", "21887651234", 0);
             Aparelho.Tocar("Adicionar");
             Assert.Equal(2, Aparelho.Alertas.Count(a => a.Contains("Número de celular inválido")));
-            Campo(0, "21987651234");
-            Campo(1, "ana.clara@");
+            Aparelho.Digitar("S4EEntry", "21987651234", 0);
+            Aparelho.Digitar("S4EEntry", "ana.clara@", 1);
             Aparelho.Tocar("Adicionar");
             EsperarAlerta("E-mail inválido");
 
-            Campo(1, "ana.clara@example.com");
+            Aparelho.Digitar("S4EEntry", "ana.clara@example.com", 1);
             Aparelho.Tocar("Adicionar");
             Tela<PagSelecionaFormaEnvioTokenAutenticacao2Fatores>();
             Aguardar();
@@ -92,8 +92,8 @@ namespace Torvorix.Tests
             Aparelho.Tocar("Adicionar celular");
             Tela<PagCadastroContatosPrimeiroAcesso>();
             Assert.Single(Aparelho.Encontrar("Adicionar"));
-            Assert.Equal(1, Na(() => Aparelho.PaginaAtual().Descendants().OfType<Entry>().Count(e => e.IsVisible)));
-            Campo(0, "11912345678");
+            Assert.Single(Aparelho.Encontrar("S4EEntry"));
+            Aparelho.Digitar("S4EEntry", "11912345678", 0);
             Aparelho.Tocar("Adicionar");
             Tela<PagSelecionaFormaEnvioTokenAutenticacao2Fatores>();
             Aguardar();
@@ -243,9 +243,6 @@ namespace Torvorix.Tests
             var lista = (CollectionView)Aparelho.Encontrar("ClvContatos")[0];
             return lista.ItemsSource.Cast<object>().Select(i => Aparelho.TextoDoItem(lista, i)).ToArray();
         });
-
-        void Campo(int indice, string texto) => Aparelho.Executar(() =>
-            Aparelho.PaginaAtual().Descendants().OfType<Entry>().Where(e => e.IsVisible).ElementAt(indice).Text = texto);
 
         string CodigoEnviado() => Regex.Match(Servidor.CaixaDeSaida.Last(), @"\d{6}$").Value;
 

@@ -14,7 +14,7 @@ namespace Android.StandIn.Launcher
     public static class Program
     {
         private const string Ajuda = @"Comandos (um por linha):
-  digitar <alvo>|<texto>   digita num campo (alvo: x:Name, AutomationId ou placeholder)
+  digitar <alvo>[#n]|<texto>  digita num campo (alvo: x:Name, AutomationId, placeholder ou tipo, ex. S4EEntry#1)
   tocar <alvo>[#n]         toca um botão, item da barra, chave ou área com toque (n: qual, a partir de 0)
   selecionar <texto>       escolhe o item de lista que mostra esse texto
   aba <título>             mostra a aba
@@ -65,7 +65,11 @@ namespace Android.StandIn.Launcher
             {
                 case "digitar":
                     var partes = resto.Contains('|') ? resto.Split('|', 2) : resto.Split(' ', 2);
-                    Aparelho.Digitar(partes[0], partes.Length > 1 ? partes[1] : "");
+                    var campo = partes[0].LastIndexOf('#');
+                    if (campo > 0 && int.TryParse(partes[0].Substring(campo + 1), out var m))
+                        Aparelho.Digitar(partes[0].Substring(0, campo), partes.Length > 1 ? partes[1] : "", m);
+                    else
+                        Aparelho.Digitar(partes[0], partes.Length > 1 ? partes[1] : "");
                     break;
                 case "tocar":
                     var indice = resto.LastIndexOf('#');
