@@ -12,7 +12,7 @@ namespace Android.StandIn
 {
     public static partial class Aparelho
     {
-        /// <summary>The elements on screen that answer to the name, AutomationId, text, placeholder or icon.</summary>
+        /// <summary>The elements on screen that answer to the name, AutomationId, text, placeholder, icon or kind of view.</summary>
         public static List<object> Encontrar(string alvo)
         {
             return Executar(() =>
@@ -34,7 +34,9 @@ namespace Android.StandIn
                         achados.AddRange(mapa.Pins.Where(p => p.Label == alvo));
                     if (achados.Contains(elemento) || (elemento is VisualElement v && !Visivel(v)))
                         continue;
-                    if ((elemento as VisualElement)?.AutomationId == alvo || Texto(elemento) == alvo || ((elemento as Image)?.Source as FileImageSource)?.File == alvo)
+                    // A field with no name, text or placeholder is reached by its kind and place ("S4EEntry", index n).
+                    if ((elemento as VisualElement)?.AutomationId == alvo || Texto(elemento) == alvo || elemento.GetType().Name == alvo
+                        || ((elemento as Image)?.Source as FileImageSource)?.File == alvo)
                         achados.Add(elemento);
                 }
                 achados.AddRange(ItensDesenhados(pagina).Where(e => (e as VisualElement)?.AutomationId == alvo || Texto(e) == alvo));
@@ -133,7 +135,7 @@ namespace Android.StandIn
             });
         }
 
-        /// <summary>Chooses the item whose shown text contains the given text, in a list, collection or picker on screen.</summary>
+        /// <summary>Chooses the item whose shown text is (else contains) the given text, in a list, collection or picker on screen.</summary>
         public static void Selecionar(string textoDoItem)
         {
             Executar(() =>
@@ -142,7 +144,9 @@ namespace Android.StandIn
                 foreach (var lista in new Element[] { pagina }.Concat(pagina.Descendants()).OfType<VisualElement>().Where(Visivel))
                 {
                     var itens = (lista as ListView)?.ItemsSource ?? (lista as ItemsView)?.ItemsSource ?? (lista as Picker)?.ItemsSource;
-                    var item = itens?.Cast<object>().FirstOrDefault(i => TextoDoItem(lista, i).Contains(textoDoItem));
+                    // A row that reads exactly the text wins over one that only contains it ("Fale conosco" / "Fale conosco (CRM)").
+                    var item = itens?.Cast<object>().FirstOrDefault(i => TextoDoItem(lista, i).Trim() == textoDoItem)
+                        ?? itens?.Cast<object>().FirstOrDefault(i => TextoDoItem(lista, i).Contains(textoDoItem));
                     if (item == null)
                         continue;
                     switch (lista)
