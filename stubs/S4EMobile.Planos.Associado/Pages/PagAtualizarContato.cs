@@ -62,6 +62,15 @@ namespace S4EMobile.Associado.Pages
             {
                 int idDependente = BaseApp.usuarioLogado?.codigoDependente ?? 0;
                 await new APIAutenticacao().atualizarContato(email, celular, idDependente, "", "", "", "", 0);
+                // The saved session follows the server: no longer a first access, so a later start does not ask again.
+                var usuario = BaseApp.usuarioLogado;
+                if (usuario != null)
+                {
+                    usuario.primeiroAcessoApp = false;
+                    usuario.telefone = celular;
+                    usuario.email = string.IsNullOrEmpty(email) ? usuario.email : email;
+                    BaseApp.usuarioLogado = usuario;
+                }
             }
             catch (Exception ex)
             {
