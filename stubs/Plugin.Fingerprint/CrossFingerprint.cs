@@ -38,12 +38,14 @@ namespace Plugin.Fingerprint
             return Task.FromResult(HasFingerprint);
         }
 
-        public Task<FingerprintAuthenticationResult> AuthenticateAsync(
+        public async Task<FingerprintAuthenticationResult> AuthenticateAsync(
             AuthenticationRequestConfiguration authRequestConfig,
             CancellationToken cancellationToken = default)
         {
             Interlocked.Increment(ref requests);
             Prompted?.Invoke(authRequestConfig?.Title);
+            // The system prompt answers after the caller goes on, as on a phone: never within the call.
+            await Task.Yield();
             var result = new FingerprintAuthenticationResult();
             if (!HasFingerprint)
             {
@@ -57,7 +59,7 @@ namespace Plugin.Fingerprint
             {
                 result.Status = FingerprintAuthenticationResultStatus.Succeeded;
             }
-            return Task.FromResult(result);
+            return result;
         }
     }
 }
