@@ -11,7 +11,7 @@ namespace Android.StandIn
 {
     public static partial class Aparelho
     {
-        /// <summary>The elements on screen that answer to the name, AutomationId, text or placeholder.</summary>
+        /// <summary>The elements on screen that answer to the name, AutomationId, text or placeholder (a switch also to "Switch").</summary>
         public static List<object> Encontrar(string alvo)
         {
             return Executar(() =>
@@ -31,7 +31,8 @@ namespace Android.StandIn
                 {
                     if (achados.Contains(elemento) || (elemento is VisualElement v && !Visivel(v)))
                         continue;
-                    if ((elemento as VisualElement)?.AutomationId == alvo || Texto(elemento) == alvo)
+                    // A control with no name nor text (a bare switch) answers to its kind: "Switch".
+                    if ((elemento as VisualElement)?.AutomationId == alvo || Texto(elemento) == alvo || (elemento is Switch && alvo == nameof(Switch)))
                         achados.Add(elemento);
                 }
                 return achados;

@@ -65,17 +65,17 @@ namespace Torvorix.Tests
             CrossFingerprint.Device.HasFingerprint = false;
             Entrar();
             CrossFingerprint.Device.HasFingerprint = true;
-            var pagina = AbrirConfiguracoes();
-            Assert.False(Na(() => Chave(pagina).IsToggled));
+            AbrirConfiguracoes();
+            Assert.False(Ligada());
 
-            Na(() => Chave(pagina).IsToggled = true);
+            Aparelho.Tocar("Switch");
             EsperarAlerta("Autenticação ativada com sucesso! ✅");
             Assert.True(Na(() => BaseApp.solicitaBiometriaOuSenha));
 
             Aparelho.Voltar();
-            pagina = AbrirConfiguracoes();
-            Assert.True(Na(() => Chave(pagina).IsToggled));
-            Na(() => Chave(pagina).IsToggled = false);
+            AbrirConfiguracoes();
+            Assert.True(Ligada());
+            Aparelho.Tocar("Switch");
             Aguardar();
             Assert.False(Na(() => BaseApp.solicitaBiometriaOuSenha));
         }
@@ -86,11 +86,11 @@ namespace Torvorix.Tests
             CrossFingerprint.Device.HasFingerprint = false;
             EntrarVendoPopups();
             Assert.Empty(Popups());
-            var pagina = AbrirConfiguracoes();
-            Na(() => Chave(pagina).IsToggled = true);
+            AbrirConfiguracoes();
+            Aparelho.Tocar("Switch");
             EsperarAlerta("Seu dispositivo não suporta essa funcionalidade");
             Aguardar();
-            Assert.False(Na(() => Chave(pagina).IsToggled));
+            Assert.False(Ligada());
             Assert.Null(Na(() => BaseApp.solicitaBiometriaOuSenha));
 
             CrossFingerprint.Device.HasFingerprint = true;
@@ -106,10 +106,10 @@ namespace Torvorix.Tests
             Assert.Equal(pedidos, CrossFingerprint.Device.Requests);
 
             CrossFingerprint.Device.MemberAuthenticates = false;
-            pagina = AbrirConfiguracoes();
-            Na(() => Chave(pagina).IsToggled = true);
+            AbrirConfiguracoes();
+            Aparelho.Tocar("Switch");
             Aguardar();
-            Assert.False(Na(() => Chave(pagina).IsToggled));
+            Assert.False(Ligada());
             Assert.False(Na(() => BaseApp.solicitaBiometriaOuSenha));
             Sair();
             EntrarVendoPopups(abrir: false);
@@ -139,16 +139,15 @@ namespace Torvorix.Tests
             Aguardar();
         }
 
-        private PagConfiguracoes AbrirConfiguracoes()
+        private void AbrirConfiguracoes()
         {
             Aparelho.Aba("Menu");
             Aparelho.Selecionar("Configurações");
-            var pagina = Tela<PagConfiguracoes>();
+            Tela<PagConfiguracoes>();
             Aguardar();
-            return pagina;
         }
 
-        private static Switch Chave(Page pagina) => pagina.Descendants().OfType<Switch>().Single();
+        private static bool Ligada() => Aparelho.Executar(() => ((Switch)Aparelho.Encontrar("Switch").Single()).IsToggled);
 
         private Type[] Popups() => Na(() => PopupNavigation.Instance.PopupStack.Select(p => p.GetType()).ToArray());
     }

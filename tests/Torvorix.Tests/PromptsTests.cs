@@ -20,7 +20,7 @@ namespace Torvorix.Tests
         {
             Servidor.Memoria.configuracao["ExibeAvaliacaoApp"] = false;
             Logar(CpfJoao, "1357");
-            Assert.Equal(new[] { typeof(PagAtualizarContato) }, Popups());
+            EsperarPopups(typeof(PagAtualizarContato));
 
             Aparelho.Digitar("Celular com DDD", "(21) 1234");
             Aparelho.Tocar("Salvar");
@@ -46,7 +46,7 @@ namespace Torvorix.Tests
         public void AvaliacaoEnviadaNaoEPedidaDeNovo()
         {
             Logar(CpfMaria, "1234");
-            Assert.Equal(new[] { typeof(PagAvaliacaoApp) }, Popups());
+            EsperarPopups(typeof(PagAvaliacaoApp));
             Assert.Contains("Avalie o aplicativo", Na(Aparelho.TextosNaTela));
 
             Aparelho.Tocar("4");
@@ -90,7 +90,7 @@ namespace Torvorix.Tests
             AbrirApp();
             Na(() => BaseApp.configuracoes.pagAtualizarContato = typeof(ContatoDoOperador));
             Logar(CpfJoao, "1357", false);
-            Assert.Equal(new[] { typeof(ContatoDoOperador) }, Popups());
+            EsperarPopups(typeof(ContatoDoOperador));
         }
 
         [Fact]
@@ -124,9 +124,9 @@ namespace Torvorix.Tests
             EsperarPopups(esperados);
         }
 
-        private void EsperarPopups(Type[] esperados)
+        private void EsperarPopups(params Type[] esperados)
         {
-            Aparelho.Esperar(() => PopupNavigation.Instance.PopupStack.Select(p => p.GetType()).SequenceEqual(esperados), 5000, string.Join(", ", esperados.Select(t => t.Name)));
+            Aparelho.Esperar(() => PopupNavigation.Instance.PopupStack.Select(p => p.GetType()).SequenceEqual(esperados), oQue: string.Join(", ", esperados.Select(t => t.Name)));
             Aguardar();
             Assert.Equal(esperados, Popups());
         }

@@ -15,7 +15,7 @@ namespace Android.StandIn.Launcher
     {
         private const string Ajuda = @"Comandos (um por linha):
   digitar <alvo>|<texto>   digita num campo (alvo: x:Name, AutomationId ou placeholder)
-  tocar <alvo>[#n]         toca um botão, item da barra, chave ou área com toque (n: qual, a partir de 0)
+  tocar <alvo>[#n]         toca um botão, item da barra, chave (alvo Switch se não tem nome) ou área com toque (n: qual, a partir de 0)
   selecionar <texto>       escolhe o item de lista que mostra esse texto
   aba <título>             mostra a aba
   voltar                   botão voltar do aparelho
