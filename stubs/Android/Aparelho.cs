@@ -257,7 +257,8 @@ namespace Android.StandIn
             Alertas.Add($"{args.Title}: {args.Message}");
             var resposta = RespostasAlerta.TryDequeue(out var r) ? r : args.Accept != null;
             Saida($"[alerta] {args.Title}: {args.Message} {botoes} -> {(resposta ? args.Accept : args.Cancel)}");
-            args.SetResult(resposta && args.Accept != null);
+            // The member's answer comes as a later touch, as on a phone, not inside the call that opened the dialog.
+            Postar(() => args.SetResult(resposta && args.Accept != null));
         }
 
         private static void ResponderMenu(ActionSheetArguments args)
@@ -265,7 +266,7 @@ namespace Android.StandIn
             var resposta = RespostasMenu.TryDequeue(out var r) ? r : args.Cancel;
             Alertas.Add($"{args.Title}: {string.Join(", ", args.Buttons)}");
             Saida($"[menu] {args.Title}: [{string.Join(", ", args.Buttons)}] -> {resposta}");
-            args.SetResult(resposta);
+            Postar(() => args.SetResult(resposta));
         }
 
         /// <summary>The UI thread's context: continuations of the app's awaits run back on the UI thread.</summary>
