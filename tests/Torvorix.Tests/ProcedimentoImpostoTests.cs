@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text;
 using Android.StandIn;
 using S4EMobile.Associado.Pages;
+using S4EMobile.Associado.ViewModels;
 using Torvorix.Forms.Pages;
 using Torvorix.Forms.ViewModels;
 using Xamarin.Essentials;
@@ -12,18 +13,41 @@ namespace Torvorix.Tests
 {
     public class ProcedimentoImpostoTests : TesteApp
     {
+        // The prompts after login come from requests still in flight when Entrar closes popups; these jobs don't need them.
+        public ProcedimentoImpostoTests()
+        {
+            Servidor.Memoria.configuracao["ExibeAvaliacaoApp"] = false;
+            Servidor.Memoria.configuracao["ExigeAtualizacaoContatosAppAssociado"] = false;
+        }
+
         private void AbrirMenu(string item)
         {
+            Aguardar();
+            Aparelho.Executar(() => Aparelho.Alertas.Clear());
             Aparelho.Aba("Menu");
             Aparelho.Selecionar(item);
             Aguardar();
         }
 
+        // The pages show their busy indicator while they load.
+        private T Carregada<T>() where T : Xamarin.Forms.Page
+        {
+            var pagina = Tela<T>();
+            Aparelho.Esperar(() => !pagina.IsBusy, oQue: typeof(T).Name + " carregada");
+            Aguardar();
+            return pagina;
+        }
+
         private ProcedimentoViewModel Procedimentos()
         {
-            var pagina = Tela<PagProcedimentos>();
-            Aguardar();
+            var pagina = Carregada<PagProcedimentos>();
             return Na(() => (ProcedimentoViewModel)pagina.BindingContext);
+        }
+
+        private void TocarRealizados()
+        {
+            Aparelho.Tocar("Realizados");
+            Procedimentos();
         }
 
         private static string Texto(string arquivo) => Encoding.Latin1.GetString(File.ReadAllBytes(arquivo));
@@ -48,8 +72,7 @@ namespace Torvorix.Tests
             AbrirMenu("Procedimentos");
             Procedimentos();
 
-            Aparelho.Tocar("Realizados");
-            Aguardar();
+            TocarRealizados();
             Aparelho.Selecionar("GTO 12388");
             Tela<PagAvaliacao>();
             Assert.NotEmpty(Aparelho.Encontrar("Restauração em resina (1 face)"));
@@ -68,13 +91,11 @@ namespace Torvorix.Tests
         {
             Entrar();
             AbrirMenu("Imposto de Renda");
-            var anos = Tela<PagImposto>();
-            Aguardar();
+            Carregada<PagImposto>();
 
             Aparelho.Selecionar("2026");
-            var detalhe = Tela<PagImpostoDetalhe>();
-            Aguardar();
-            var mostrado = Na(() => ((ImpostoDetalhadoViewModel)detalhe.BindingContext).PdfWebView?.Uri);
+            var detalhe = Carregada<PagImpostoDetalhe>();
+            var mostrado = Na(() => ((ImpostoDetalhadoViewModel)detalhe.BindingContext).PdfWebView.Uri);
             Assert.StartsWith(Path.Combine(DeviceState.Storage, "Download"), mostrado);
             Assert.Contains("Total pago no ano: R$ 754,38", Texto(mostrado));
 
@@ -89,19 +110,16 @@ namespace Torvorix.Tests
         [Fact]
         public void ListasVaziasErrosEItemInvalidoAvisamEVoltam()
         {
+            // A list the configuration hides stays hidden; an item without a numeric code cannot be rated.
+            Servidor.Memoria.configuracao["ExibeProcedimentosPendentes"] = false;
             Entrar();
             var maria = Servidor.Memoria.beneficiarios.First(b => b.id == 1);
-            var procedimentos = maria.procedimentos;
-
-            // A list the configuration hides stays hidden; an item without a numeric code cannot be rated.
-            Na(() => S4EMobile.Planos.Associado.BaseApp.configuracoes.ConfigApp.ExibeProcedimentosPendentes = false);
-            procedimentos.First(x => x.codigoConsulta == "1003").codigoConsulta = "A-17";
+            maria.procedimentos.First(x => x.codigoConsulta == "1003").codigoConsulta = "A-17";
             AbrirMenu("Procedimentos");
             var vm = Procedimentos();
             Assert.False(Na(() => vm.IsProcedimentosPendentesVisible));
             Assert.True(Na(() => vm.IsProcedimentosRealizadosVisible));
-            Aparelho.Tocar("Realizados");
-            Aguardar();
+            TocarRealizados();
             Aparelho.Selecionar("GTO 12388");
             EsperarAlerta("Erro ao tentar abrir o procedimento");
             Aparelho.Voltar();
@@ -119,8 +137,7 @@ namespace Torvorix.Tests
 
             // A phone that cannot store the statement says so; a member with no paid invoice has no year.
             AbrirMenu("Imposto de Renda");
-            Tela<PagImposto>();
-            Aguardar();
+            Carregada<PagImposto>();
             Directory.CreateDirectory(DeviceState.Storage);
             File.WriteAllText(Path.Combine(DeviceState.Storage, "Download"), "");
             Aparelho.Selecionar("2026");
