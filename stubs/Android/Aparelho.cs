@@ -56,9 +56,7 @@ namespace Android.StandIn
             var pronto = new ManualResetEventSlim();
             threadUi = new Thread(() =>
             {
-                contexto = new ContextoUi();
-                SynchronizationContext.SetSynchronizationContext(contexto);
-                DeviceState.MainThreadContext = contexto;
+                NovoContexto();
                 pronto.Set();
                 foreach (var (acao, estado) in fila.GetConsumingEnumerable())
                 {
@@ -91,11 +89,20 @@ namespace Android.StandIn
             var tipo = cabeca.GetTypes().Single(t => t.GetCustomAttribute<App.ActivityAttribute>()?.MainLauncher == true);
             Executar(() =>
             {
+                NovoContexto();
                 while (PopupNavigation.Instance.PopupStack.Count > 0)
                     PopupNavigation.Instance.PopAsync(false);
                 telaAnterior = new List<Page>();
                 ((App.Activity)Activator.CreateInstance(tipo)).Lancar(null);
             });
+        }
+
+        /// <summary>Each run of the app gets its own UI context, so handlers left running by an earlier run don't count as its work.</summary>
+        private static void NovoContexto()
+        {
+            contexto = new ContextoUi();
+            SynchronizationContext.SetSynchronizationContext(contexto);
+            DeviceState.MainThreadContext = contexto;
         }
 
         /// <summary>Called by LoadApplication: the device follows the application's pages from now on.</summary>
@@ -149,14 +156,16 @@ namespace Android.StandIn
         }
 
         /// <summary>Waits until the UI thread has had nothing to do for a moment.</summary>
+        /// <remarks>Handlers still awaiting (async void) count as work, up to a second, since a countdown's loop runs on.</remarks>
         public static void Aguardar(int quietoMs = 150)
         {
             var quieto = 0;
+            var limite = DateTime.UtcNow.AddSeconds(1);
             while (quieto < quietoMs)
             {
                 Executar(() => { });
                 Thread.Sleep(25);
-                quieto = fila.Count == 0 ? quieto + 25 : 0;
+                quieto = fila.Count == 0 && (contexto.Operacoes == 0 || DateTime.UtcNow > limite) ? quieto + 25 : 0;
             }
         }
 
@@ -287,6 +296,15 @@ namespace Android.StandIn
             }
 
             public override SynchronizationContext CreateCopy() => this;
+
+            private int operacoes;
+
+            /// <summary>The app's async void handlers started in this run of the app and not yet finished.</summary>
+            public int Operacoes => Volatile.Read(ref operacoes);
+
+            public override void OperationStarted() => Interlocked.Increment(ref operacoes);
+
+            public override void OperationCompleted() => Interlocked.Decrement(ref operacoes);
         }
     }
 }
