@@ -42,13 +42,10 @@ namespace Rg.Plugins.Popup.Contracts
 
         event EventHandler<PopupNavigationEventArgs> Pushed;
 
-        event EventHandler<PopupNavigationEventArgs> Popped;
-
         Task PushAsync(PopupPage page, bool animate = true);
 
         Task PopAsync(bool animate = true);
 
-        Task RemovePageAsync(PopupPage page, bool animate = true);
     }
 }
 
@@ -66,8 +63,6 @@ namespace Rg.Plugins.Popup.Services
             public IReadOnlyList<PopupPage> PopupStack => stack.ToArray();
 
             public event EventHandler<PopupNavigationEventArgs> Pushed;
-
-            public event EventHandler<PopupNavigationEventArgs> Popped;
 
             public Task PushAsync(PopupPage page, bool animate = true)
             {
@@ -95,28 +90,15 @@ namespace Rg.Plugins.Popup.Services
                     {
                         throw new InvalidOperationException("No Page in PopupStack");
                     }
-                    Remove(stack[stack.Count - 1], animate);
+                    Remove(stack[stack.Count - 1]);
                 });
             }
 
-            public Task RemovePageAsync(PopupPage page, bool animate = true)
-            {
-                return OnUiThread(() =>
-                {
-                    if (page == null || !stack.Contains(page))
-                    {
-                        throw new InvalidOperationException("The page has not been pushed yet or has been removed already");
-                    }
-                    Remove(page, animate);
-                });
-            }
-
-            private void Remove(PopupPage page, bool animate)
+            private void Remove(PopupPage page)
             {
                 stack.Remove(page);
                 ((IPageController)page).SendDisappearing();
                 page.Parent = null;
-                Popped?.Invoke(this, new PopupNavigationEventArgs(page, animate));
             }
 
             private static Task OnUiThread(Action action)

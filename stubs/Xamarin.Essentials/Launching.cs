@@ -39,8 +39,6 @@ namespace Xamarin.Essentials
     {
         private static string text;
 
-        public static bool HasText => !string.IsNullOrEmpty(text);
-
         public static Task SetTextAsync(string value)
         {
             text = value;

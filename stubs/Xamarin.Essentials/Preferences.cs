@@ -40,14 +40,6 @@ namespace Xamarin.Essentials
             }
         }
 
-        public static bool ContainsKey(string key)
-        {
-            lock (Gate)
-            {
-                return Load().ContainsKey(key);
-            }
-        }
-
         private static Dictionary<string, string> Load()
         {
             var values = new Dictionary<string, string>();

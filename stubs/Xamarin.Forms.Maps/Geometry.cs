@@ -41,8 +41,6 @@ namespace Xamarin.Forms.Maps
         public double Kilometers => Meters / 1000;
 
         public static Distance FromKilometers(double kilometers) => new Distance(kilometers * 1000);
-
-        public static Distance FromMeters(double meters) => new Distance(meters);
     }
 
     public class MapSpan

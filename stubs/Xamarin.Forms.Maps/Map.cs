@@ -55,17 +55,7 @@ namespace Xamarin.Forms.Maps
             set => SetValue(AddressProperty, value);
         }
 
-        public event EventHandler<PinClickedEventArgs> MarkerClicked;
-
         public event EventHandler<PinClickedEventArgs> InfoWindowClicked;
-
-        // Raises MarkerClicked; returns whether the handler asked to hide the info window.
-        public bool SendMarkerClick()
-        {
-            var args = new PinClickedEventArgs();
-            MarkerClicked?.Invoke(this, args);
-            return args.HideInfoWindow;
-        }
 
         // Raises InfoWindowClicked; returns whether the handler asked to hide the info window.
         public bool SendInfoWindowClick()

@@ -9,31 +9,12 @@ namespace S4EMobile.Associado.Pages
     public class PagAvaliacao : ContentPage
     {
         private readonly Procedimento procedimento;
-        private int nota;
-        private readonly Label lblNota;
-        private readonly Editor txtComentario;
+        private readonly SeletorNota seletor = new SeletorNota();
 
         public PagAvaliacao(Procedimento procedimento)
         {
             this.procedimento = procedimento;
             Title = "Avaliar atendimento";
-
-            lblNota = new Label { Text = "Nota: -", AutomationId = "lblNota" };
-            txtComentario = new Editor { Placeholder = "Comentário (opcional)", HeightRequest = 100, AutomationId = "txtComentario" };
-
-            // One button per score.
-            var notas = new StackLayout { Orientation = StackOrientation.Horizontal };
-            for (int i = 1; i <= 5; i++)
-            {
-                int valor = i;
-                var btn = new Button { Text = valor.ToString(), AutomationId = "btnNota" + valor };
-                btn.Clicked += (s, e) =>
-                {
-                    nota = valor;
-                    lblNota.Text = "Nota: " + valor;
-                };
-                notas.Children.Add(btn);
-            }
 
             var btnEnviar = new Button { Text = "Enviar", AutomationId = "btnEnviar" };
             btnEnviar.Clicked += Enviar_Clicked;
@@ -45,9 +26,7 @@ namespace S4EMobile.Associado.Pages
                 {
                     new Label { Text = procedimento?.Servico?.Nome, FontSize = 18, FontAttributes = FontAttributes.Bold, AutomationId = "lblProcedimento" },
                     new Label { Text = "Como foi o seu atendimento?" },
-                    notas,
-                    lblNota,
-                    txtComentario,
+                    seletor,
                     btnEnviar
                 }
             };
@@ -55,7 +34,7 @@ namespace S4EMobile.Associado.Pages
 
         private async void Enviar_Clicked(object sender, EventArgs e)
         {
-            if (nota < 1)
+            if (seletor.Nota < 1)
             {
                 await DisplayAlert("Alerta", "Escolha uma nota de 1 a 5.", "OK");
                 return;
@@ -63,7 +42,7 @@ namespace S4EMobile.Associado.Pages
 
             try
             {
-                await new APIAvaliacao().avaliarProcedimento(procedimento.Id, nota, txtComentario.Text ?? "");
+                await new APIAvaliacao().avaliarProcedimento(procedimento.Id, seletor.Nota, seletor.Comentario);
                 await DisplayAlert("", "Obrigado pela sua avaliação!", "OK");
                 await Navigation.PopAsync();
             }

@@ -9,29 +9,10 @@ namespace S4EMobile.Associado.Pages
 {
     public class PagAvaliacaoApp : PopupPage
     {
-        private int nota;
-        private readonly Label lblNota;
-        private readonly Editor txtComentario;
+        private readonly SeletorNota seletor = new SeletorNota();
 
         public PagAvaliacaoApp(bool jaAvaliou)
         {
-            lblNota = new Label { Text = "Nota: -", AutomationId = "lblNota" };
-            txtComentario = new Editor { Placeholder = "Comentário (opcional)", HeightRequest = 100, AutomationId = "txtComentario" };
-
-            // One button per score.
-            var notas = new StackLayout { Orientation = StackOrientation.Horizontal };
-            for (int i = 1; i <= 5; i++)
-            {
-                int valor = i;
-                var btn = new Button { Text = valor.ToString(), AutomationId = "btnNota" + valor };
-                btn.Clicked += (s, e) =>
-                {
-                    nota = valor;
-                    lblNota.Text = "Nota: " + valor;
-                };
-                notas.Children.Add(btn);
-            }
-
             var btnEnviar = new Button { Text = "Enviar", AutomationId = "btnEnviar" };
             btnEnviar.Clicked += Enviar_Clicked;
 
@@ -49,9 +30,7 @@ namespace S4EMobile.Associado.Pages
                         FontSize = 20,
                         FontAttributes = FontAttributes.Bold
                     },
-                    notas,
-                    lblNota,
-                    txtComentario,
+                    seletor,
                     btnEnviar,
                     btnAgoraNao
                 }
@@ -60,7 +39,7 @@ namespace S4EMobile.Associado.Pages
 
         private async void Enviar_Clicked(object sender, EventArgs e)
         {
-            if (nota < 1)
+            if (seletor.Nota < 1)
             {
                 await DisplayAlert("Alerta", "Escolha uma nota de 1 a 5.", "OK");
                 return;
@@ -68,7 +47,7 @@ namespace S4EMobile.Associado.Pages
 
             try
             {
-                await new APIAvaliacao().enviarAvaliacaoApp(nota, txtComentario.Text ?? "");
+                await new APIAvaliacao().enviarAvaliacaoApp(seletor.Nota, seletor.Comentario);
             }
             catch (Exception ex)
             {
