@@ -192,7 +192,11 @@ namespace Android.StandIn
         public static string TextosNaTela()
         {
             var pagina = PaginaAtual();
-            return pagina == null ? "" : string.Join(" | ", pagina.Descendants().Concat(ItensDesenhados(pagina)).OfType<VisualElement>().Where(Visivel).Select(e => e is InputView i && !string.IsNullOrEmpty(i.Text) ? i.Text : e is Map m ? string.Join(" | ", m.Pins.Select(p => p.Label)) : Texto(e)).Where(t => !string.IsNullOrEmpty(t)));
+            return pagina == null ? "" : string.Join(" | ", pagina.Descendants().Concat(ItensDesenhados(pagina)).OfType<VisualElement>().Where(Visivel).Select(e =>
+                e is InputView i && !string.IsNullOrEmpty(i.Text) ? i.Text
+                : e is Map m ? string.Join(" | ", m.Pins.Select(p => p.Label))
+                : e is ListView lista && lista.ItemsSource != null ? string.Join(" | ", lista.ItemsSource.Cast<object>().Select(item => "[" + TextoDoItem(lista, item).Trim() + "]"))
+                : Texto(e)).Where(t => !string.IsNullOrEmpty(t)));
         }
 
         /// <summary>Shows the tab with this title.</summary>

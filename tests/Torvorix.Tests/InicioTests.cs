@@ -1,6 +1,7 @@
 using System.Linq;
 using S4EMobile.Planos.Associado;
 using Torvorix.Forms.Pages;
+using Xamarin.Forms;
 using Xunit;
 
 namespace Torvorix.Tests
@@ -16,7 +17,7 @@ namespace Torvorix.Tests
         }
 
         [Fact]
-        public void MenuLateralSegueAConfiguracaoDoServidor()
+        public void MenuLateralECoresSeguemAConfiguracao()
         {
             Servidor.Memoria.configuracao["ExibeIr"] = false;
             Servidor.Memoria.configuracao["ExibeUtilitariosAppAssociado"] = null;
@@ -29,6 +30,9 @@ namespace Torvorix.Tests
             Assert.DoesNotContain("utilitarios", comandos);
             Assert.Contains("beneficio", comandos);
             Assert.Equal(new[] { "Configurações", "Sair" }, comandos.Skip(comandos.Count - 2));
+            // The pages' DynamicResource colours come from the app's configuration.
+            Assert.Equal(Color.FromHex("#282A62"), Na(() => Application.Current.Resources["corPadrao"]));
+            Assert.Equal(Color.FromHex("#000000"), Na(() => Application.Current.Resources["menuTextoCor"]));
         }
     }
 }
