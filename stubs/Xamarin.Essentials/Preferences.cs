@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using Newtonsoft.Json;
 
 namespace Xamarin.Essentials
 {
@@ -42,157 +43,14 @@ namespace Xamarin.Essentials
 
         private static Dictionary<string, string> Load()
         {
-            var values = new Dictionary<string, string>();
-            string path = FilePath;
-            if (!File.Exists(path))
-            {
-                return values;
-            }
-            string text = File.ReadAllText(path, Encoding.UTF8);
-            int i = 0;
-            Skip(text, ref i);
-            Expect(text, ref i, '{');
-            Skip(text, ref i);
-            if (i < text.Length && text[i] == '}')
-            {
-                return values;
-            }
-            while (true)
-            {
-                Skip(text, ref i);
-                string key = ReadString(text, ref i);
-                Skip(text, ref i);
-                Expect(text, ref i, ':');
-                Skip(text, ref i);
-                string value;
-                if (string.CompareOrdinal(text, i, "null", 0, 4) == 0)
-                {
-                    value = null;
-                    i += 4;
-                }
-                else
-                {
-                    value = ReadString(text, ref i);
-                }
-                values[key] = value;
-                Skip(text, ref i);
-                if (i < text.Length && text[i] == ',')
-                {
-                    i++;
-                    continue;
-                }
-                Expect(text, ref i, '}');
-                return values;
-            }
+            return File.Exists(FilePath)
+                ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(FilePath, Encoding.UTF8))
+                : new Dictionary<string, string>();
         }
 
         private static void Save(Dictionary<string, string> values)
         {
-            var sb = new StringBuilder("{");
-            bool first = true;
-            foreach (KeyValuePair<string, string> pair in values)
-            {
-                if (!first)
-                {
-                    sb.Append(',');
-                }
-                first = false;
-                WriteString(sb, pair.Key);
-                sb.Append(':');
-                if (pair.Value == null)
-                {
-                    sb.Append("null");
-                }
-                else
-                {
-                    WriteString(sb, pair.Value);
-                }
-            }
-            sb.Append('}');
-            File.WriteAllText(FilePath, sb.ToString(), new UTF8Encoding(false));
-        }
-
-        private static void WriteString(StringBuilder sb, string s)
-        {
-            sb.Append('"');
-            foreach (char c in s)
-            {
-                switch (c)
-                {
-                    case '"': sb.Append("\\\""); break;
-                    case '\\': sb.Append("\\\\"); break;
-                    case '\n': sb.Append("\\n"); break;
-                    case '\r': sb.Append("\\r"); break;
-                    case '\t': sb.Append("\\t"); break;
-                    default:
-                        if (c < 0x20)
-                        {
-                            sb.Append("\\u").Append(((int)c).ToString("x4"));
-                        }
-                        else
-                        {
-                            sb.Append(c);
-                        }
-                        break;
-                }
-            }
-            sb.Append('"');
-        }
-
-        private static string ReadString(string text, ref int i)
-        {
-            Expect(text, ref i, '"');
-            var sb = new StringBuilder();
-            while (i < text.Length && text[i] != '"')
-            {
-                char c = text[i++];
-                if (c != '\\')
-                {
-                    sb.Append(c);
-                    continue;
-                }
-                if (i >= text.Length)
-                {
-                    break;
-                }
-                char e = text[i++];
-                switch (e)
-                {
-                    case 'n': sb.Append('\n'); break;
-                    case 'r': sb.Append('\r'); break;
-                    case 't': sb.Append('\t'); break;
-                    case 'b': sb.Append('\b'); break;
-                    case 'f': sb.Append('\f'); break;
-                    case 'u':
-                        if (i + 4 > text.Length)
-                        {
-                            throw new InvalidDataException("Bad escape in preferences file");
-                        }
-                        sb.Append((char)System.Convert.ToInt32(text.Substring(i, 4), 16));
-                        i += 4;
-                        break;
-                    default: sb.Append(e); break;
-                }
-            }
-            Expect(text, ref i, '"');
-            return sb.ToString();
-        }
-
-        private static void Skip(string text, ref int i)
-        {
-            while (i < text.Length && char.IsWhiteSpace(text[i]))
-            {
-                i++;
-            }
-        }
-
-        private static void Expect(string text, ref int i, char c)
-        {
-            if (i >= text.Length || text[i] != c)
-            {
-                throw new InvalidDataException("Bad preferences file at " + i);
-            }
-            i++;
+            File.WriteAllText(FilePath, JsonConvert.SerializeObject(values), Encoding.UTF8);
         }
     }
 }
