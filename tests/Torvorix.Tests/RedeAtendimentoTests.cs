@@ -130,15 +130,17 @@ namespace Torvorix.Tests
             EscolherLocal("RJ");
             Assert.Equal(new[] { "RJ", "", "" }, new[] { "uf", "cidade", "bairro" }.Select(n => Texto(local, n)));
 
-            // Closing hands nothing back; confirming a state alone leaves the city missing.
+            // Closing hands nothing back; confirming a state picked again hands back no earlier city or district.
             Aparelho.Tocar("Fechar");
             Tela<PagBuscaDentista>();
             Assert.True(string.IsNullOrEmpty(Texto(busca, "localidade")));
             Aparelho.Tocar("localidade");
             Tela<PagLocalidade>();
+            EscolherLocal("SP", "São Paulo", "Bela Vista");
             EscolherLocal("RJ");
             Aparelho.Tocar("Selecionar");
             Tela<PagBuscaDentista>();
+            Assert.Equal("RJ - , ", Texto(busca, "localidade"));
             Aparelho.Tocar("Buscar");
             EsperarAlerta("Cidade não selecionada.");
 

@@ -49,6 +49,8 @@ namespace Torvorix.Forms.Pages
                 redeAtendimento.CidadeId = 0;
                 this.bairro.Text = string.Empty;
                 redeAtendimento.BairroId = 0;
+                this._localidade.Cidade = new Cidade();
+                this._localidade.Bairro = new Bairro();
                 UfPage page = new UfPage();
                 // Runs when UfPage reports a pick, with the chosen Uf as sender. The copy stored
                 // in _localidade holds only Id and sigla.
@@ -84,6 +86,7 @@ namespace Torvorix.Forms.Pages
                     redeAtendimento.CidadeId = 0;
                     this.bairro.Text = string.Empty;
                     redeAtendimento.BairroId = 0;
+                    this._localidade.Bairro = new Bairro();
                     // The second argument is always 0 here.
                     CidadePage page = new CidadePage(redeAtendimento.UfId, 0);
                     page.ModalHandler += (o, args) =>
@@ -148,8 +151,7 @@ namespace Torvorix.Forms.Pages
 
         private async void Button_Clicked(object sender, EventArgs e)
         {
-            // Lower levels cleared by a later state or city tap keep their earlier object in
-            // _localidade, since only the labels and view model ids are reset.
+            // Lower levels cleared by a later state or city tap start empty again in _localidade.
             ModalHandler?.Invoke(this._localidade, EventArgs.Empty);
             await Navigation.PopModalAsync(true);
         }
