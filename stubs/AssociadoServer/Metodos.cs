@@ -18,6 +18,7 @@ namespace AssociadoServer
             rotas["APIAutenticacao/atualizarContato"] = atualizarContato;
             rotas["APIAutenticacao/validarUsuario"] = validarUsuario;
             rotas["APIAutenticacao/trocarSenha"] = trocarSenha;
+            rotas["APIAutenticacao/validarSessao"] = p => Membro(p) != null;
             rotas["APIAvaliacao/exigeEnvioAvaliacaoApp"] = exigeEnvioAvaliacaoApp;
             rotas["APIAvaliacao/enviarAvaliacaoApp"] = enviarAvaliacaoApp;
             rotas["APIAvaliacao/avaliarProcedimento"] = avaliarProcedimento;

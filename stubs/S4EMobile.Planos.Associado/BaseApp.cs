@@ -9,6 +9,7 @@ using Newtonsoft.Json;
 using S4EMobile.Associado.Apis;
 using S4EMobile.Core.Configuracao;
 using S4EMobile.Core.Models;
+using S4EMobile.Planos.Associado.Apis;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
@@ -72,6 +73,15 @@ namespace S4EMobile.Planos.Associado
             {
                 configuracoes.ConfigApp = await new APIConfiguracaoApp().Recuperar();
                 configuracoes.AtualizacaoContatosApenasTitular = configuracoes.ConfigApp.AtualizacaoContatosApenasTitular;
+                if (usuario != null)
+                {
+                    await Servidor.Chamar("APIAutenticacao", "validarSessao", null);
+                }
+            }
+            catch (UnauthorizedAccessException)
+            {
+                // The server no longer knows the saved session: it is dropped, as signing out does.
+                usuarioLogado = null;
             }
             catch (Exception ex)
             {

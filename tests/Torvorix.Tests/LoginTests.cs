@@ -33,6 +33,15 @@ namespace Torvorix.Tests
 
             Tela<PagMenuPrincipal>();
             Assert.Equal("Maria da Silva Santos", Na(() => BaseApp.usuarioLogado.nome));
+
+            // A saved session the server no longer knows is dropped on start: the login comes, with no error.
+            var usuario = Na(() => BaseApp.usuarioLogado);
+            usuario.tokenSessao = "expirada";
+            Na(() => BaseApp.usuarioLogado = usuario);
+            AbrirApp();
+            Tela<PagLogin>();
+            Assert.Null(Na(() => BaseApp.usuarioLogado));
+            Assert.Empty(Aparelho.Alertas);
         }
 
         [Fact]

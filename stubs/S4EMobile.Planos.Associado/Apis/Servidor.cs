@@ -1,5 +1,6 @@
 // Stand-in for the maker's API clients (the shared HTTP call), written from the app's calls.
 using System;
+using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -46,7 +47,8 @@ namespace S4EMobile.Planos.Associado.Apis
                     string texto = await resposta.Content.ReadAsStringAsync().ConfigureAwait(false);
                     if (!resposta.IsSuccessStatusCode)
                     {
-                        throw new Exception(Mensagem(texto) ?? ("Erro do servidor (" + (int)resposta.StatusCode + ")."));
+                        string mensagem = Mensagem(texto) ?? ("Erro do servidor (" + (int)resposta.StatusCode + ").");
+                        throw resposta.StatusCode == HttpStatusCode.Unauthorized ? new UnauthorizedAccessException(mensagem) : new Exception(mensagem);
                     }
                     return texto;
                 }
