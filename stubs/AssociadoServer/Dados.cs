@@ -110,6 +110,8 @@ namespace AssociadoServer
         public bool primeiroAcessoApp { get; set; }
         public List<int> responsavelPor { get; set; } = new List<int>();
         public List<ContatoDado> contatos { get; set; } = new List<ContatoDado>();
+        /// <summary>A holder's contract contacts, asked for by the holder's id with kind 1.</summary>
+        public List<ContatoDado> contatosContrato { get; set; } = new List<ContatoDado>();
         public EnderecoDado endereco { get; set; }
         public string foto { get; set; }
         public List<FaturaDado> faturas { get; set; } = new List<FaturaDado>();

@@ -303,6 +303,7 @@ namespace AssociadoServer
             {
                 return null;
             }
+            nomesInformados[b.id] = p.Str("nome").TrimStart();
             return new { b.id, b.cpf, b.nome, cdGrauParentesco = (int?)b.cdGrauParentesco, b.cdAssociadoTitular, b.idPlano };
         }
 
@@ -431,14 +432,9 @@ namespace AssociadoServer
             {
                 throw new ErroHttp(404, "Beneficiário não encontrado.");
             }
-            // Kind 1 asks for the contract's own contacts: this data keeps contacts only on the
-            // beneficiaries (the holder's come as kind 5), so a contract has none apart from them.
-            if (p.Int("tipo") == 1)
-            {
-                return new List<object>();
-            }
+            // Kind 1 asks for the contract's own contacts (kept on its holder), kind 5 for the member's.
             // Phones go out as the portal keeps them, "(11)98765-4321", with no spaces.
-            return b.contatos.Select((c, i) => new
+            return (p.Int("tipo") == 1 ? b.contatosContrato : b.contatos).Select((c, i) => new
             {
                 tusDtAtualizacao = Datas.Ler(c.dtAtualizacao) is DateTime d ? Datas.Iso(d) : null,
                 tteSequencial = (int?)c.tteSequencial,
@@ -1073,8 +1069,10 @@ namespace AssociadoServer
                 return false;
             }
             t.usado = true;
-            // Temporary password: first letter of the name and first three CPF digits.
-            b.senhaHash = Hash(b.nome.Substring(0, 1) + Digitos(b.cpf).Substring(0, 3));
+            // Temporary password: first letter of the name as the member gave it in the identity check
+            // (which the app signs in with), and first three CPF digits.
+            string nome = nomesInformados.TryGetValue(b.id, out string informado) ? informado : b.nome;
+            b.senhaHash = Hash(nome.Substring(0, 1) + Digitos(b.cpf).Substring(0, 3));
             return true;
         }
     }

@@ -74,6 +74,8 @@ namespace AssociadoServer
         readonly Dados dados;
         readonly object trava = new object();
         readonly Dictionary<string, int> sessoes = new Dictionary<string, int>();
+        // The name each member gave in the last identity check, as typed.
+        readonly Dictionary<int, string> nomesInformados = new Dictionary<int, string>();
         readonly Dictionary<string, Func<Pedido, object>> rotas = new Dictionary<string, Func<Pedido, object>>(StringComparer.OrdinalIgnoreCase);
         HttpListener ouvinte;
         int emAndamento;

@@ -24,9 +24,11 @@ namespace Torvorix.Tests
         [Fact]
         public void RecuperaASenhaComCodigoPorSmsEEntraComANova()
         {
-            Identificar(CpfMaria, "Maria da Silva Santos", "15/04/1982", "Helena da Silva");
+            // The name typed in lower case passes the check and makes the temporary password; the holder's
+            // contract phone is listed beside her own contacts.
+            Identificar(CpfMaria, "maria da silva santos", "15/04/1982", "Helena da Silva");
             Tela<PagSelecionaFormaEnvioTokenAutenticacao2Fatores>();
-            Assert.Equal(new[] { "SMS (11) *****-4321", "E-mail ma**********@example.com" }, Contatos());
+            Assert.Equal(new[] { "SMS (11) *****-4321", "SMS (11) *****-2200", "E-mail ma**********@example.com" }, Contatos());
             Assert.Empty(Aparelho.Encontrar("Adicionar celular"));
 
             Aparelho.Selecionar("SMS");
@@ -81,7 +83,9 @@ namespace Torvorix.Tests
         [Fact]
         public void SemCelularOfereceCadastrarUmEOWhatsapp()
         {
-            Servidor.Memoria.beneficiarios.Single(b => b.id == 1).contatos.RemoveAll(c => c.tteSequencial == 3);
+            var maria = Servidor.Memoria.beneficiarios.Single(b => b.id == 1);
+            maria.contatos.RemoveAll(c => c.tteSequencial == 3);
+            maria.contatosContrato.Clear();
             Identificar(CpfMaria, "Maria da Silva Santos", "15/04/1982", "Helena da Silva");
             Tela<PagSelecionaFormaEnvioTokenAutenticacao2Fatores>();
             Assert.Equal(new[] { "E-mail ma**********@example.com" }, Contatos());
