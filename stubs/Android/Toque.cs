@@ -35,11 +35,10 @@ namespace Android.StandIn
                     if (achados.Contains(elemento) || (elemento is VisualElement v && !Visivel(v)))
                         continue;
                     // A field with no name, text or placeholder is reached by its kind and place ("S4EEntry", index n).
-                    if ((elemento as VisualElement)?.AutomationId == alvo || Texto(elemento) == alvo || elemento.GetType().Name == alvo
-                        || ((elemento as Image)?.Source as FileImageSource)?.File == alvo)
+                    if (Responde(elemento, alvo) || elemento.GetType().Name == alvo)
                         achados.Add(elemento);
                 }
-                achados.AddRange(ItensDesenhados(pagina).Where(e => (e as VisualElement)?.AutomationId == alvo || Texto(e) == alvo));
+                achados.AddRange(ItensDesenhados(pagina).Concat(Celulas(pagina)).Where(e => !achados.Contains(e) && Responde(e, alvo)));
                 return achados;
             });
         }
@@ -57,6 +56,26 @@ namespace Android.StandIn
                     foreach (var elemento in new Element[] { vista }.Concat(vista.Descendants()).Where(e => !(e is VisualElement v) || Visivel(v)))
                         yield return elemento;
                 }
+        }
+
+        /// <summary>The rows of the page's lists: the cells Xamarin.Forms makes from the template, with the list as their parent.</summary>
+        private static IEnumerable<Element> Celulas(Page pagina)
+        {
+            foreach (var lista in pagina.Descendants().OfType<ListView>().Where(l => l.ItemsSource != null && Visivel(l)).ToList())
+            {
+                var celulas = ((ITemplatedItemsView<Cell>)lista).TemplatedItems;
+                for (int i = 0; i < celulas.Count; i++)
+                    if (celulas[i] is ViewCell celula && celula.View != null)
+                        foreach (var elemento in new Element[] { celula.View }.Concat(celula.View.Descendants()).Where(e => !(e is VisualElement v) || Visivel(v)))
+                            yield return elemento;
+            }
+        }
+
+        /// <summary>Whether a person finds the element by this AutomationId, text, placeholder or icon.</summary>
+        private static bool Responde(Element elemento, string alvo)
+        {
+            return (elemento as VisualElement)?.AutomationId == alvo || Texto(elemento) == alvo
+                || (((elemento as Image)?.Source ?? (elemento as Button)?.ImageSource) as FileImageSource)?.File == alvo;
         }
 
         private static bool Visivel(VisualElement elemento)

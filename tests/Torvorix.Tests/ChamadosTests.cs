@@ -174,7 +174,7 @@ namespace Torvorix.Tests
             Anexar(Arquivo("boleto.pdf"));
             var vm = Na(() => (NovoChamadoViewModel)novo.BindingContext);
             Assert.Equal(new[] { "boleto" }, Na(() => vm.ArquivosCollection.Select(a => a.nomeExibido).ToArray()));
-            Aparelho.Executar(() => vm.ExcluirArquivo.Execute(vm.ArquivosCollection[0]));
+            Aparelho.Tocar("outline_clear_black_24");
             Assert.True(Na(() => vm.ArquivosCollection.Count == 0 && vm.IsNotArquivo));
             Assert.Equal(abertos, Servidor.Memoria.chamados.Count);
 

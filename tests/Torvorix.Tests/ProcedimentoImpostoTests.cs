@@ -84,6 +84,13 @@ namespace Torvorix.Tests
 
             var avaliacao = Assert.Single(Servidor.Memoria.avaliacoesProcedimento);
             Assert.Equal((1003, 4, "Ótimo atendimento"), (avaliacao.idProcedimento, avaliacao.nota, avaliacao.comentario));
+
+            // The row's own button opens the rating of that row's procedure.
+            var vm = Procedimentos();
+            var servico = Na(() => vm.ProcedimentosRealizadosCollection[0].Servico.Nome);
+            Aparelho.Tocar("Clique aqui para validar e avaliar esse atendimento", 0);
+            Tela<PagAvaliacao>();
+            Assert.NotEmpty(Aparelho.Encontrar(servico));
         }
 
         [Fact]
