@@ -632,7 +632,8 @@ namespace AssociadoServer
                 return false;
             }
             f.paga = true;
-            f.valorPago = Valor(f).total;
+            // The gateway charges the amount the app sends.
+            f.valorPago = pagamento.Value<double>("valor");
             f.dataPagamento = Datas.Dia(DateTime.Today);
             return true;
         }

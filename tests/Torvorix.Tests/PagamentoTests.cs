@@ -83,26 +83,36 @@ namespace Torvorix.Tests
             }, Servidor.CaixaDeSaida.TakeLast(2));
         }
 
-        private void PagarAFaturaVencida()
+        private Pagamento PagarAFaturaVencida()
         {
-            Expandir(AbrirPagamentos()[1]);
+            var vencida = AbrirPagamentos()[1];
+            Expandir(vencida);
             Aparelho.Tocar("Pagar agora");
             Tela<PagPagamentoCartao>();
             Aguardar();
             Aparelho.Tocar("Pagar");
+            return vencida;
         }
 
         [Fact]
         public void PagamentoComCartaoAprovadoQuitaAFatura()
         {
             Servidor.GatewayAprova = true;
+            Fatura(8).vencimento = "25/01/" + (DateTime.Today.Year + 1);
             Entrar();
 
-            PagarAFaturaVencida();
-            EsperarAlerta("com o cartão VISA **** **** **** 1111?");
-            EsperarAlerta("Pagamento efetuado com sucesso.");
-            Tela<PagMenuPrincipal>();
+            // On a phone set to English (dot decimals, month first) the list still reads the due dates (the
+            // 25th too) and the card is charged the invoice's amount.
+            Pagamento vencida = null;
+            ComCultura("en-US", () =>
+            {
+                vencida = PagarAFaturaVencida();
+                EsperarAlerta("com o cartão VISA **** **** **** 1111?");
+                EsperarAlerta("Pagamento efetuado com sucesso.");
+                Tela<PagMenuPrincipal>();
+            });
             Assert.True(Fatura(7).paga);
+            Assert.Equal(vencida.Valor, " " + Datas.Reais(Fatura(7).valorPago));
 
             Assert.Equal("Pago", AbrirPagamentos()[1].StatusParcela);
         }

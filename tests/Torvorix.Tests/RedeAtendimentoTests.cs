@@ -78,6 +78,18 @@ namespace Torvorix.Tests
             Aparelho.Tocar("Sorria Mais Santana");
             Tela<RedeAtendimentoDetalhesPage>();
             Assert.Contains("(11) 2950-1010", Na(Aparelho.TextosNaTela));
+
+            // A phone set to English (dot decimals) opens the map on the device too.
+            Aparelho.Voltar();
+            Aparelho.Voltar();
+            Aparelho.Esperar(() => Aparelho.PaginaAtual()?.Parent is PagMenuPrincipal, oQue: "o menu principal");
+            ComCultura("en-US", () =>
+            {
+                Aparelho.Tocar("Rede de Atendimento");
+                var outra = Tela<PagBuscaDentista>();
+                Aguardar();
+                Assert.Equal(new Position(-23.5505, -46.6333), Na(() => outra.FindByName<Map>("Mapa").VisibleRegion.Center));
+            });
         }
 
         [Fact]

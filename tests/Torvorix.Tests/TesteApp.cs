@@ -1,6 +1,7 @@
 // Test harness: each test gets the stand-in server on a free loopback port with a fresh copy of its data,
 // and a phone with empty storage; the app starts through the head's MainActivity as the device launches it.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -105,5 +106,19 @@ namespace Torvorix.Tests
         }
 
         protected T Na<T>(Func<T> leitura) => Aparelho.Executar(leitura);
+
+        /// <summary>Runs the steps on a phone set to another culture (a member may set it to English), then back to pt-BR.</summary>
+        protected void ComCultura(string cultura, Action passos)
+        {
+            Na(() => CultureInfo.CurrentCulture = new CultureInfo(cultura));
+            try
+            {
+                passos();
+            }
+            finally
+            {
+                Na(() => CultureInfo.CurrentCulture = new CultureInfo("pt-BR"));
+            }
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
@@ -50,7 +51,7 @@ namespace Torvorix.Forms.Pages
                 // location permission was already granted, because no permission request is made
                 // here.
                 Mapa.MoveToRegion(MapSpan.FromCenterAndRadius(
-                                            new Position(Double.Parse(loc.Latitude.Replace(".", ",")), Double.Parse(loc.Longitude.Replace(".", ","))),
+                                            new Position(Double.Parse(loc.Latitude.Replace(".", ","), new CultureInfo("pt-BR")), Double.Parse(loc.Longitude.Replace(".", ","), new CultureInfo("pt-BR"))),
                                             Distance.FromKilometers(50)));
 
 

@@ -3,6 +3,7 @@ using Torvorix.Forms.ViewModels;
 using S4EMobile.Associado.ViewModels;
 using S4EMobile.Core.Models;
 using System;
+using System.Globalization;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using static Torvorix.Forms.ViewModels.PagamentoViewModel;
@@ -46,7 +47,7 @@ namespace Torvorix.Forms.Pages
                 vencimento = pagamento.Vencimento,
                 vencimentoExtenso = DiaMesAnoExtenso(pagamento.Vencimento),
                 valorFinal = pagamento.Valor,
-                valorTitulo = double.Parse(pagamento.Valor.Replace("R$ ", ""))
+                valorTitulo = double.Parse(pagamento.Valor.Replace("R$ ", ""), new CultureInfo("pt-BR"))
             };
 
             await ((PageViewModel)pagamentoViewModel).pagina.Navigation.PushAsync(new PagPagamentoCartao(fat));

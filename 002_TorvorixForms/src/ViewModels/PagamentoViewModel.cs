@@ -5,6 +5,7 @@ using S4EMobile.Core.Models;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -64,8 +65,8 @@ namespace Torvorix.Forms.ViewModels
                     {
                         // Valor keeps the text after the last colon in valores, so "Total: 10,00"
                         // gives " 10,00". The card option needs ExibeCartao, a boleto or debit
-                        // payment type, and a due date already past; that date must parse with
-                        // DateTime.Parse or the whole load fails.
+                        // payment type, and a due date already past; that date must parse as a
+                        // pt-BR date or the whole load fails.
                         Pagamentos.Add(new Pagamento
                         {
                             Valor = item.valores.Split(':').LastOrDefault(),
@@ -73,7 +74,7 @@ namespace Torvorix.Forms.ViewModels
                             CodigoFatura = item.id,
                             IsBoleto = item.IsBoleto,
                             PagamentoCartao = S4EMobile.Planos.Associado.BaseApp.configuracoes.ConfigApp.ExibeCartao &&
-                            ((item.IsBoleto || item.tipoPagamento.ToUpper().Contains("DEBITO")) && (DateTime.Parse(item.vencimento) < DateTime.Now)),
+                            ((item.IsBoleto || item.tipoPagamento.ToUpper().Contains("DEBITO")) && (DateTime.Parse(item.vencimento, new CultureInfo("pt-BR")) < DateTime.Now)),
                             Color = VerificaData(item.valores),
                             StatusParcela = item.tipoRecebimento.Contains("ABERTO") ? "Em aberto" : "Pago",
                             Informacao = VerificaData(item.valores).Equals("#FF0000") ? "ic_interrogacaoVermelho" : "ic_interrogacaoVerde",
