@@ -86,6 +86,9 @@ namespace AssociadoServer
         /// <summary>The card gateway's answer; it refuses unless a test sets this.</summary>
         public bool GatewayAprova { get; set; } = false;
 
+        /// <summary>Called with each request's route before it is served (a test's own call may hold it there).</summary>
+        public Action<string> AoReceber { get; set; }
+
         public int RequisicoesEmAndamento => Volatile.Read(ref emAndamento);
 
         /// <summary>The data in memory (a test's own call may change it before the app reads it).</summary>
@@ -190,6 +193,7 @@ namespace AssociadoServer
                 throw new ErroHttp(405, "Use POST.");
             }
             string rota = requisicao.Url.AbsolutePath.Trim('/');
+            AoReceber?.Invoke(rota);
             if (!rotas.TryGetValue(rota, out Func<Pedido, object> metodo))
             {
                 throw new ErroHttp(404, "Método desconhecido: " + rota + ".");

@@ -1,5 +1,7 @@
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using Android.StandIn;
 using Torvorix.Forms.Pages;
 using Torvorix.Forms.ViewModels;
@@ -81,6 +83,19 @@ namespace Torvorix.Tests
 
             var convenios = Na(() => ((ConvenioViewModel)pagina.BindingContext).Convenio.Select(c => (c.Titulo, c.DescricaoConvenio, c.ImageBase64)).ToList());
             Assert.Equal(Servidor.Memoria.convenios.Select(c => (c.titulo, c.descricao, c.imagem)), convenios);
+
+            // While an image is on its way (held here), the screen still answers.
+            var pedida = new ManualResetEventSlim();
+            var solta = new ManualResetEventSlim();
+            Servidor.AoReceber = rota => { if (rota.EndsWith("RecuperarImagem")) { pedida.Set(); solta.Wait(); } };
+            Aparelho.Voltar();
+            Aparelho.Selecionar("Rede de descontos");
+            Assert.True(pedida.Wait(15000));
+            var responde = Task.Run(() => Na(() => true)).Wait(3000);
+            Servidor.AoReceber = null;
+            solta.Set();
+            Assert.True(responde, "a tela parou enquanto as imagens chegavam");
+            Tela<PagBeneficios>();
         }
 
         [Fact]

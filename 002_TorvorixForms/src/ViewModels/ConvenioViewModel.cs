@@ -44,9 +44,9 @@ namespace Torvorix.Forms.ViewModels
 
                     foreach (var convenio in convenios)
                     {
-                        // Each Task.Run is waited on before the next iteration, so images are
+                        // Each Task.Run is awaited before the next iteration, so images are
                         // fetched one at a time and the list keeps the order Contato returned.
-                        Task.Run(async () =>
+                        await Task.Run(async () =>
                         {
                             coneniosApp.Add(new Model.ConvenioApp()
                             {
@@ -57,7 +57,7 @@ namespace Torvorix.Forms.ViewModels
                                 ImageBase64 = await conveniosApi.RecuperarImagem(convenio.Id),
                                 Titulo = convenio.Titulo
                             });
-                        }).Wait();
+                        });
                     }
 
                     // Assigning a new collection through the setter raises a single property
