@@ -132,6 +132,8 @@ namespace Torvorix.Tests
         [Fact]
         public void ContatoRedigitadoErradoAlertaEOCertoEnviaOCodigo()
         {
+            // A ten-digit mobile on file, so that it can be retyped whole with its hyphen.
+            Servidor.Memoria.beneficiarios.First(b => b.cpf == CpfMaria).contatos.First(c => c.tteSequencial == 3).valor = "(11) 8765-4321";
             Identificar(CpfMaria, "Maria da Silva Santos", "15/04/1982", "Helena da Silva");
             Aparelho.Selecionar("SMS");
             Tela<PagConfirmaçãoDeContatoParaEnvioDeCodigo>();
@@ -160,6 +162,16 @@ namespace Torvorix.Tests
             Aparelho.Tocar("btnConfirmarEmail");
             Tela<PagValidacaoTokenAutenticacao2Fatores>();
             Assert.Single(Servidor.CaixaDeSaida);
+
+            Aparelho.Voltar();
+            Aparelho.Voltar();
+            Tela<PagSelecionaFormaEnvioTokenAutenticacao2Fatores>();
+            Aparelho.Selecionar("SMS");
+            Tela<PagConfirmaçãoDeContatoParaEnvioDeCodigo>();
+            Aparelho.Digitar("entryTelefoneCompleto", "(11)8765-4321");
+            Aparelho.Tocar("btnConfirmarCelular");
+            Tela<PagValidacaoTokenAutenticacao2Fatores>();
+            Assert.StartsWith("SMS para (11)8765-4321: ", Servidor.CaixaDeSaida.Last());
         }
 
         [Fact]

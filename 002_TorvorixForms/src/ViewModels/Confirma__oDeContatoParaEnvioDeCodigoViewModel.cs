@@ -119,11 +119,9 @@ namespace Torvorix.Forms.ViewModels
 
         async void CompararCelular()
         {
-            // Parentheses and hyphens are stripped from the stored number, but only parentheses
-            // from the typed one. For example, "(11)91234-5678" becomes "1191234-5678" on the
-            // typed side. A typed hyphen therefore causes a mismatch, and spaces are never
-            // stripped on either side.
-            if(string.IsNullOrEmpty(textoCelularCompleto) || !Celular.Replace("(", "").Replace(")", "").Replace("-", "").Equals(textoCelularCompleto.Replace("(", "").Replace(")", "")))
+            // Parentheses and hyphens are stripped from both the stored and the typed number, so
+            // "(11)91234-5678" becomes "11912345678"; spaces are never stripped on either side.
+            if(string.IsNullOrEmpty(textoCelularCompleto) || !Celular.Replace("(", "").Replace(")", "").Replace("-", "").Equals(textoCelularCompleto.Replace("(", "").Replace(")", "").Replace("-", "")))
             {
                 await pagina.DisplayAlert("", "O número digitado está inválido.", "OK");
             }
