@@ -259,7 +259,7 @@ namespace Torvorix.Forms.ViewModels
 						item.nomeCompleto = result.FileName;                                                        //recupear o nome completo do arquivo
 						// The display name drops only the last extension, e.g. "laudo.final.pdf"
 						// gives "laudo.final".
-						item.nomeExibido = item.nomeCompleto.Substring(0, item.nomeCompleto.LastIndexOf('.'));  //recuperar o nome do arquivo
+						item.nomeExibido = this.ExtrairNomeArquivo(item.nomeCompleto);                                //recuperar o nome do arquivo
 						item.extensao = item.nomeCompleto.Substring(item.nomeCompleto.LastIndexOf('.') + 1);   //recuperar a extensão do arquivo 
 						bool tamanho = this.ChecarTamanhoArquivo(result);                                        //verificar o tamanho do arquivo
 						bool extensao = this.ChecarTipoArquivo(item.extensao);                                  //verificar o tipo do arquivo

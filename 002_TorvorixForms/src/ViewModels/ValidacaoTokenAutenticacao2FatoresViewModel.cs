@@ -306,6 +306,8 @@ namespace Torvorix.Forms.ViewModels
 
                     Application.Current.MainPage = new NavigationPage(new PagTrocarSenha(Dependente.cpf, Dependente.nome.Substring(0, 1) + Regex.Replace(Dependente.cpf, "[^0-9,]", "").Substring(0, 3), true, true));
                 }
+                else
+                    await pagina.DisplayAlert("", "O token informado está inválido.", "OK");
             }
             catch (Exception ex)
             {
