@@ -16,12 +16,15 @@ namespace Torvorix.Tests
 
         private T Escolher<T>(string nome) where T : Page
         {
-            Tela<PagDependentes>();
+            // The list loads without an awaited handler, so it is waited for itself.
+            var pagina = Tela<PagDependentes>();
+            var lista = Na(() => (Torvorix.Forms.ViewModels.DependentesViewModel)pagina.BindingContext);
+            Aparelho.Esperar(() => lista.Itens != null && !lista.AtualizandoItens, oQue: "os dependentes");
             Aguardar();
             Aparelho.Selecionar(nome);
-            var pagina = Tela<T>();
+            var escolhida = Tela<T>();
             Aguardar();
-            return pagina;
+            return escolhida;
         }
 
         private void Abrir(AcoesDependente acao)
