@@ -54,12 +54,12 @@ namespace Torvorix.Forms.Pages
                     }
                     else if (item.Comando == "cartao_virtual")
                     {
-                        var nomeDependente = await new APICarteira().IsResponsavel();
+                        var ehResponsavel = await new APICarteira().IsResponsavel();
 
                         // Holders (codigoGrauParentesco 1) and members IsResponsavel reports as
                         // responsible pick a dependent first. Everyone else opens their own card
                         // directly.
-                        if (BaseApp.usuarioLogado.codigoGrauParentesco == 1 || nomeDependente)
+                        if (BaseApp.usuarioLogado.codigoGrauParentesco == 1 || ehResponsavel)
                             await Navigation.PushAsync(new PagDependentes(AcoesDependente.CARTEIRA_DIGITAL));
                         else
                         {

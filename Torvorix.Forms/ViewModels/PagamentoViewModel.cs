@@ -75,9 +75,9 @@ namespace Torvorix.Forms.ViewModels
                             IsBoleto = item.IsBoleto,
                             PagamentoCartao = S4EMobile.Planos.Associado.BaseApp.configuracoes.ConfigApp.ExibeCartao &&
                             ((item.IsBoleto || item.tipoPagamento.ToUpper().Contains("DEBITO")) && (DateTime.Parse(item.vencimento, new CultureInfo("pt-BR")) < DateTime.Now)),
-                            Color = VerificaData(item.valores),
+                            Color = VerificaCor(item.valores),
                             StatusParcela = item.tipoRecebimento.Contains("ABERTO") ? "Em aberto" : "Pago",
-                            Informacao = VerificaData(item.valores).Equals("#FF0000") ? "ic_interrogacaoVermelho" : "ic_interrogacaoVerde",
+                            Informacao = VerificaCor(item.valores).Equals("#FF0000") ? "ic_interrogacaoVermelho" : "ic_interrogacaoVerde",
                             ValorFormatado = item.ValorFormatado,
                             IsSMS = item.IsBoleto && !string.IsNullOrEmpty(S4EMobile.Planos.Associado.BaseApp.Telefone),
                             IsEmail = item.IsBoleto && !string.IsNullOrEmpty(S4EMobile.Planos.Associado.BaseApp.Email),
@@ -180,7 +180,7 @@ namespace Torvorix.Forms.ViewModels
         /// wins, so "(+)" turns it red even if "(=)" or "(-)" also appears. With no marker it stays
         /// green.
         /// </summary>
-        private string VerificaData(string valor)
+        private string VerificaCor(string valor)
         {
             string color = "#008000";
             if (valor.Contains("(=)"))
