@@ -20,7 +20,7 @@ namespace Torvorix.Forms.Pages
             // InitializeComponent.
             chamadoViewModel =  (ChamadoViewModel)BindingContext;
 
-            ((ToolbarItem)ToolbarItems[0]).Command = chamadoViewModel.IncluirInteracao;
+            ToolbarItems[0].Command = chamadoViewModel.IncluirInteracao;
 
             chamadoViewModel.pagina = this;
 

@@ -17,8 +17,8 @@ namespace Torvorix.Forms.Pages
             // The XAML creates the view model during InitializeComponent, so BindingContext is
             // read only after it. Toolbar indices 0 and 1 follow the XAML order: search, then new.
             chamadosViewModel = (ChamadosViewModel)BindingContext;
-            ((MenuItem)ToolbarItems[0]).Command = chamadosViewModel.FiltrarChamados;
-            ((MenuItem)ToolbarItems[1]).Command = chamadosViewModel.CriarChamado;
+            ToolbarItems[0].Command = chamadosViewModel.FiltrarChamados;
+            ToolbarItems[1].Command = chamadosViewModel.CriarChamado;
             chamadosViewModel.pagina = this;
             chamadosViewModel.OnCarregarItens();
         }
@@ -27,8 +27,8 @@ namespace Torvorix.Forms.Pages
             InitializeComponent();
             NavigationPage.SetBackButtonTitle(this, "");
             chamadosViewModel = (ChamadosViewModel)BindingContext;
-            ((MenuItem)ToolbarItems[0]).Command = chamadosViewModel.FiltrarChamados;
-            ((MenuItem)ToolbarItems[1]).Command = chamadosViewModel.CriarChamado;
+            ToolbarItems[0].Command = chamadosViewModel.FiltrarChamados;
+            ToolbarItems[1].Command = chamadosViewModel.CriarChamado;
             chamadosViewModel.pagina = this;
 
             // Any other tipo sets neither filter, so the list loads unfiltered.

@@ -391,11 +391,11 @@ namespace Torvorix.Forms.Pages
                     {
                         // Same positional constructor matching as in the home grid: the count of
                         // Parametros selects the constructor.
-                        var constructorCorreto = item.Tipo.GetConstructors().FirstOrDefault(obj => obj.GetParameters().Length == ((object[])item.Parametros).Length);
-                        var valoresParameters = new object[((object[])item.Parametros).Length];
+                        var constructorCorreto = item.Tipo.GetConstructors().FirstOrDefault(obj => obj.GetParameters().Length == item.Parametros.Length);
+                        var valoresParameters = new object[item.Parametros.Length];
                         for (int i = 0; i < constructorCorreto.GetParameters().Length; i++)
                         {
-                            valoresParameters[i] = Convert.ChangeType(((object[])item.Parametros)[i], constructorCorreto.GetParameters()[i].ParameterType);
+                            valoresParameters[i] = Convert.ChangeType(item.Parametros[i], constructorCorreto.GetParameters()[i].ParameterType);
                         }
 
                         var page = (Page)constructorCorreto.Invoke(valoresParameters);

@@ -50,7 +50,7 @@ namespace Torvorix.Forms.Pages
                 valorTitulo = double.Parse(pagamento.Valor.Replace("R$ ", ""), new CultureInfo("pt-BR"))
             };
 
-            await ((PageViewModel)pagamentoViewModel).pagina.Navigation.PushAsync(new PagPagamentoCartao(fat));
+            await pagamentoViewModel.pagina.Navigation.PushAsync(new PagPagamentoCartao(fat));
         }
 
         /// <summary>

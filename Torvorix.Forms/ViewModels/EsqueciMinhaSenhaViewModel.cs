@@ -51,7 +51,7 @@ namespace Torvorix.Forms.ViewModels
                 if (dependente.cdGrauParentesco == 1 && dependente.cdAssociadoTitular > 0)
                 {
                     var contatosTitular = await _apiContato
-                        .Contatos((int) dependente.cdAssociadoTitular, 1, BaseApp.tokenSessaoSemLogin);
+                        .Contatos(dependente.cdAssociadoTitular, 1, BaseApp.tokenSessaoSemLogin);
                     contatosDep.AddRange(contatosTitular);
                 }
 

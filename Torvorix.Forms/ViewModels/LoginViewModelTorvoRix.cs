@@ -49,7 +49,7 @@ namespace Torvorix.Forms.ViewModels
 
                 // The biometric offer is skipped only when solicitaBiometriaOuSenha is true; null
                 // counts as not yet chosen.
-                if (BaseApp.solicitaBiometriaOuSenha == null || (bool)BaseApp.solicitaBiometriaOuSenha == false)
+                if (BaseApp.solicitaBiometriaOuSenha == null || BaseApp.solicitaBiometriaOuSenha == false)
                 {
                     if (await CrossFingerprint.Current.IsAvailableAsync(true))
                         await PopupNavigation.Instance.PushAsync(new PagModalAtivarDesbloqueioPorBiometriaOuSenha());
