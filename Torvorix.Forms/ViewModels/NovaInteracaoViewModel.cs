@@ -368,7 +368,6 @@ namespace Torvorix.Forms.ViewModels
             if (item == null)
                 return;
             
-            var ext = Path.GetExtension(item.FileName).ToLower();
             // The whole file is held in memory twice, as bytes and as text; base64 grows it by
             // 4/3, so a 25 MB file (26214400 bytes) becomes a 34952536-character string.
             using (var stream = await item.OpenReadAsync())                                    //abrair o arquivo

@@ -366,7 +366,6 @@ namespace Torvorix.Forms.ViewModels
 			if (item == null)
 				return;
 
-			var ext = Path.GetExtension(item.FileName).ToLower();
 			// The whole file is held in memory; base64 grows it by 4/3, about 35 million
 			// characters at 25 MB.
 			using (var stream = await item.OpenReadAsync())                                    //abrair o arquivo
